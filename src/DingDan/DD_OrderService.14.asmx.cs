@@ -1,0 +1,22 @@
+using System.Web;
+using System.Web.Services;
+using System.Web.Script.Serialization;
+using NetLibrary.OnlineTrade;
+using TradeData;
+using TradeModel;
+using NetLibrary;
+using System.Data.SqlClient;
+
+namespace TradeManage.DingDan
+{
+    /// <summary>
+    /// DD_OrderService 的摘要说明
+    /// </summary>
+    [WebService(Namespace = "http://tempuri.org/")]
+    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
+    [System.ComponentModel.ToolboxItem(false)]
+    [System.Web.Script.Services.ScriptService]
+    public partial class DD_OrderService : System.Web.Services.WebService
+    {
+    }
+}

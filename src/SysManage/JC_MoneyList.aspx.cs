@@ -1,0 +1,21 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using Newtonsoft.Json;
+using TradeModel;
+using NetLibrary.Data;
+using NetLibrary;
+using System.Data.OleDb;
+namespace TradeManage.SysManage
+{
+    public partial class JC_MoneyList : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+    }
+}

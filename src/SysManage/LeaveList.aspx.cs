@@ -1,0 +1,21 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using NetLibrary.Data;
+using Newtonsoft.Json;
+using TradeModel;
+
+namespace TradeManage.SysManage
+{
+    public partial class LeaveList : System.Web.UI.Page
+    {
+        protected System.Web.UI.HtmlControls.HtmlHead Head1;
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+    }
+}

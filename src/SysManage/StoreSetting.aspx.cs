@@ -1,0 +1,20 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using NetLibrary.Data;
+using Newtonsoft.Json;
+using TradeModel;
+namespace TradeManage.SysManage
+{
+   public partial class StoreSetting : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+  	}
+}
