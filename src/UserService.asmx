@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="UserService.asmx.cs" Class="TradeManage.UserService" %>

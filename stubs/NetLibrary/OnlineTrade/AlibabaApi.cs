@@ -1,0 +1,30 @@
+// Stand-in for the maker's NetLibrary.OnlineTrade.AlibabaApi: the marketplace's servers can't be
+// reached here, so it answers from its inputs, without network I/O (see README).
+using System;
+
+namespace NetLibrary.OnlineTrade
+{
+    public class AlibabaApi
+    {
+        public string Appkey { get; set; }
+        public string DeveKey { get; set; }
+        public string Code { get; set; }
+        public string AccessToken { get; set; }
+        public string RefreshToken { get; set; }
+        public DateTime? AccessTokenUpdateTime { get; set; }
+        public DateTime? RefreshTokenSaveTime { get; set; }
+
+        /// <summary>Trades the authorization code for the two tokens; Mess tells why it could not.</summary>
+        public void GetAllToken(ref string Mess)
+        {
+            if (string.IsNullOrEmpty(Appkey) || string.IsNullOrEmpty(DeveKey) || string.IsNullOrEmpty(Code))
+            {
+                Mess = "missing appkey, secret or code";
+                return;
+            }
+            AccessToken = "access-" + Appkey + "-" + Code;
+            RefreshToken = "refresh-" + Appkey + "-" + Code;
+            AccessTokenUpdateTime = RefreshTokenSaveTime = DateTime.Now;
+        }
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Npgsql;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TradeManage.Tests
+{
+    /// <summary>Calls the running program as its pages do: JSON posts with the session cookie.</summary>
+    public class Client
+    {
+        public static readonly string Root = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("PORT") ?? "8080") + "/";
+        readonly HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(Root) };
+
+        /// <summary>A client logged in through /UserService.asmx/Login (the seeded administrator by default).</summary>
+        public static Client LogIn(string user = "admin", string password = "admin123")
+        {
+            Client c = new Client();
+            Assert.True((bool)c.Call("UserService.asmx/Login", new { UserName = user, PassWord = password }));
+            return c;
+        }
+
+        /// <summary>The "d" of the answer; a failed call throws with the service's message.</summary>
+        public JToken Call(string path, object args = null)
+        {
+            HttpResponseMessage r = Post(path, args);
+            string body = r.Content.ReadAsStringAsync().Result;
+            if (!r.IsSuccessStatusCode) throw new Exception((string)JObject.Parse(body)["Message"] ?? body);
+            return JObject.Parse(body)["d"];
+        }
+
+        public HttpResponseMessage Post(string path, object args = null)
+        {
+            StringContent content = new StringContent(JsonConvert.SerializeObject(args ?? new { }), Encoding.UTF8, "application/json");
+            return http.PostAsync(path, content).Result;
+        }
+
+        public HttpResponseMessage Get(string path)
+        {
+            return http.GetAsync(path).Result;
+        }
+
+        /// <summary>Runs SQL on the program's database, for setting up and reading back; returns the first value.</summary>
+        public static object Sql(string sql, params object[] args)
+        {
+            using (NpgsqlConnection conn = new NpgsqlConnection("Host=127.0.0.1;Port=5433;Database=trade;Username=trade;Password=trade"))
+            {
+                conn.Open();
+                NpgsqlCommand cmd = new NpgsqlCommand(sql, conn);
+                for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("p" + i, args[i]);
+                return cmd.ExecuteScalar();
+            }
+        }
+
+        public static string Unique(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+    }
+}
