@@ -62,7 +62,7 @@ namespace TradeManage.GlobalAshx
                 {
 
                     //文件保存目录路径
-                    String SaveFullPath = AppDomain.CurrentDomain.BaseDirectory + "ServerCookies/" + fileName;
+                    String SaveFullPath = virtualDirectory + "/original_" + fileName;
 
                     //先将文件保存到本地路径
                     files[0].SaveAs(SaveFullPath);

@@ -164,12 +164,4 @@ namespace TradeData
             throw new NotImplementedException();
         }
     }
-
-    public class JC_CompanyService
-    {
-        public static int Save(JC_Company model)
-        {
-            return DbHelper.Save(model, "JC_Company", "CompanyID");
-        }
-    }
 }

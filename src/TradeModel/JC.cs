@@ -118,9 +118,93 @@ namespace TradeModel
         public int? ShopId { get; set; }
         public int? CompanyId { get; set; }
         public string ShopName { get; set; }
+        public int? PlatType { get; set; }
+        public int? DeptId { get; set; }
+        public string Appkey { get; set; }
+        public string DeveKey { get; set; }
         public string AccessToken { get; set; }
         public string RefreshToken { get; set; }
         public DateTime? AccessTokenUpdateTime { get; set; }
         public DateTime? RefreshTokenSaveTime { get; set; }
+    }
+
+    /// <summary>上传的文件</summary>
+    [Serializable]
+    public class JC_Resource
+    {
+        public int? id { get; set; }
+        public int? CompanyId { get; set; }
+        public string FileName { get; set; }
+        public string FileUrl { get; set; }
+        public string FileKeyWord { get; set; }
+        public string ExtType { get; set; }
+        public string FileSize { get; set; }
+        public DateTime? CreateTime { get; set; }
+        public int? InUserId { get; set; }
+    }
+
+    /// <summary>物流方式</summary>
+    [Serializable]
+    public class JC_ExpressDetail
+    {
+        public int? Id { get; set; }
+        public int? ExpressID { get; set; }
+        public string Name { get; set; }
+    }
+
+    /// <summary>国家</summary>
+    [Serializable]
+    public class JC_Country
+    {
+        public int? Id { get; set; }
+        public int? CompanyId { get; set; }
+        public string Code { get; set; }
+        public string Name { get; set; }
+        public string EnName { get; set; }
+    }
+
+    /// <summary>公司使用情况</summary>
+    [Serializable]
+    public class JC_CompanyUse
+    {
+        public int? CompanyId { get; set; }
+        public int? UserNum { get; set; }
+        public int? ShopNum { get; set; }
+        public int? OrderNum { get; set; }
+    }
+
+    /// <summary>线上发货的发件人模板</summary>
+    [Serializable]
+    public class JC_OnlineTemp
+    {
+        public int? Id { get; set; }
+        public int? CompanyId { get; set; }
+        public string TempName { get; set; }
+        public string name { get; set; }
+        public string mobile { get; set; }
+        public string province { get; set; }
+        public string city { get; set; }
+        public string postcode { get; set; }
+        public string streetAddress { get; set; }
+        public string hsCode { get; set; }
+        public decimal? DeclareAmount { get; set; }
+    }
+
+    /// <summary>国内快递公司</summary>
+    [Serializable]
+    public class JC_InnerExpress
+    {
+        public int? Id { get; set; }
+        public string Name { get; set; }
+        public string Code { get; set; }
+    }
+
+    /// <summary>速卖通表情图片</summary>
+    [Serializable]
+    public class JC_AliFaceImg
+    {
+        public int? Id { get; set; }
+        public string Code { get; set; }
+        public string ImgUrl { get; set; }
     }
 }

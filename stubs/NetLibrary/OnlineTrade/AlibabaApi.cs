@@ -9,6 +9,7 @@ namespace NetLibrary.OnlineTrade
         public string Appkey { get; set; }
         public string DeveKey { get; set; }
         public string Code { get; set; }
+        public string GroupName { get; set; }
         public string AccessToken { get; set; }
         public string RefreshToken { get; set; }
         public DateTime? AccessTokenUpdateTime { get; set; }
@@ -25,6 +26,20 @@ namespace NetLibrary.OnlineTrade
             AccessToken = "access-" + Appkey + "-" + Code;
             RefreshToken = "refresh-" + Appkey + "-" + Code;
             AccessTokenUpdateTime = RefreshTokenSaveTime = DateTime.Now;
+        }
+    
+        /// <summary>Answers a buyer's message on an order; rtnErr tells why it could not.</summary>
+        public void BackLeaveWord(string OrderCode, string CustomId, string Content, string MsgType, ref string rtnErr)
+        {
+            if (string.IsNullOrEmpty(AccessToken)) rtnErr = "the shop has no access token";
+            else if (string.IsNullOrEmpty(Content)) rtnErr = "empty message";
+        }
+
+        /// <summary>Reads the messages of an order; none can be fetched here.</summary>
+        public string GetMsgData(string OrderCode, ref string rtnErr)
+        {
+            if (string.IsNullOrEmpty(AccessToken)) rtnErr = "the shop has no access token";
+            return "[]";
         }
     }
 }

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="AjaxFileUpload.ashx.cs" Class="TradeManage.GlobalAshx.AjaxFileUpload" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="UploadifyCheck.ashx.cs" Class="NorviTra.GlobalAshx.UploadifyCheck" %>
