@@ -57,6 +57,12 @@ namespace TradeManage.Tests
             }
         }
 
+        /// <summary>Runs SQL that returns an integer (an id, a count).</summary>
+        public static int SqlInt(string sql, params object[] args)
+        {
+            return Convert.ToInt32(Sql(sql, args));
+        }
+
         public static string Unique(string prefix)
         {
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);

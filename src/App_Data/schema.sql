@@ -6,7 +6,12 @@ create table JC_Company (
   SimpleName varchar(50),
   Email varchar(100),
   Phone varchar(50),
+  CompanyCode varchar(50),
+  Shen varchar(50),
+  Shi varchar(50),
+  Qu varchar(50),
   WeightRate numeric(18,4),
+  PersonFee numeric(18,2),
   State int default 1
 );
 
@@ -18,7 +23,14 @@ create table JC_UserInfo (
   Password varchar(50),
   Name varchar(50),
   UserType varchar(20),
+  UserCode varchar(50),
   Email varchar(100),
+  Phone varchar(50),
+  State int default 1,
+  IsRoom int,
+  HuKou varchar(50),
+  EmployeeType varchar(50),
+  InDate timestamp,
   WorkDesc text,
   IsOnline int default 0,
   LoginIP varchar(50),
@@ -29,7 +41,8 @@ create table JC_DepartMent (
   DeptId serial primary key,
   CompanyId int,
   DeptName varchar(50),
-  DeptCode varchar(50)
+  DeptCode varchar(50),
+  DeptType varchar(50)
 );
 
 -- 部门管理人员
@@ -103,6 +116,10 @@ create table JC_Shop (
   DeptId int,
   Appkey varchar(100),
   DeveKey varchar(100),
+  Master varchar(200),
+  Buyer varchar(200),
+  ShopUser varchar(200),
+  InDate timestamp,
   AccessToken varchar(200),
   RefreshToken varchar(200),
   AccessTokenUpdateTime timestamp,
@@ -150,7 +167,9 @@ create table DT_OrderInfo (
   PlatOrderCode varchar(100),
   OrderDate timestamp,
   TotalPrice numeric(18,2),
-  MoneyCode varchar(10)
+  MoneyCode varchar(10),
+  InUserId int,
+  InDate timestamp
 );
 
 -- 买家留言
@@ -190,7 +209,13 @@ create table JC_ExpressPost (
   ExpressPostID serial primary key,
   CompanyId int,
   ExpressID int,
-  Name varchar(100)
+  Name varchar(100),
+  IsSys int default 0,
+  IsUse boolean default true,
+  AddrId int,
+  UserCode varchar(100),
+  CheckCode varchar(100),
+  OffNum numeric(18,4)
 );
 
 -- 国家；CompanyId 0 是系统的
@@ -199,7 +224,7 @@ create table JC_Country (
   CompanyId int,
   Code varchar(10),
   Name varchar(100),
-  EnName varchar(100)
+  EnglishName varchar(100)
 );
 
 create table LY_Templete (
@@ -245,6 +270,207 @@ create table JC_InnerExpress (
   Code varchar(20)
 );
 
+-- 公共字典；CompanyId 0 是系统的
+create table JC_BaseCode (
+  Id serial primary key,
+  CompanyId int,
+  ModuleName varchar(50),
+  KeyName varchar(50),
+  Name varchar(100)
+);
+
+-- 店铺人员：SType M 店长、B 采购、S 客服、A 授权人
+create table JC_ShopUser (
+  Id serial primary key,
+  ShopId int,
+  UserId int,
+  SType varchar(5)
+);
+
+-- 平台的国家
+create table API_Country (
+  Id serial primary key,
+  PlatType int,
+  Code varchar(10),
+  Name varchar(100)
+);
+
+-- 物流商和它的打印模板(系统的)
+create table JC_Express (
+  ExpressID serial primary key,
+  LogisticsId int,
+  Name varchar(100),
+  PrintTemplateName varchar(100),
+  PrintTemplateName2 varchar(100),
+  Remark varchar(200),
+  DefaultAddr varchar(200)
+);
+
+-- 快递平台类型
+create table JC_ExpressType (
+  Id serial primary key,
+  Name varchar(50)
+);
+
+-- 店铺可用的物流服务
+create table JC_ShopExpress (
+  Id serial primary key,
+  CompanyId int,
+  ShopId int,
+  ExpressPostID int
+);
+
+-- 导入的快递单号
+create table JC_ExpressCode (
+  Id serial primary key,
+  CompanyId int,
+  ExpressID int,
+  PostCode varchar(100),
+  IsUse int default 0,
+  InDate timestamp
+);
+
+-- 物流费用模板和它的重量区间
+-- ExpressID 是物流服务的 ExpressPostID
+create table JC_PostFee (
+  Id serial primary key,
+  ExpressID int,
+  Name varchar(100)
+);
+
+create table JC_PostFeeDetail (
+  Id serial primary key,
+  PostFeeId int,
+  SWeight numeric(18,3),
+  EWeight numeric(18,3),
+  Fee numeric(18,2),
+  AddFee numeric(18,2)
+);
+
+-- 货币和汇率
+create table JC_Money (
+  Id serial primary key,
+  CompanyId int,
+  MoneyCode varchar(10),
+  MoneyName varchar(50),
+  MoneyRate numeric(18,6)
+);
+
+-- 寄件地址簿
+create table JC_PostAddress (
+  Id serial primary key,
+  CompanyId int,
+  SendName varchar(50),
+  SendEnglishName varchar(100),
+  CompanyName varchar(100),
+  CompanyEnglishName varchar(200),
+  Phone varchar(50),
+  Email varchar(100),
+  PostCode varchar(20),
+  province varchar(50),
+  city varchar(50),
+  county varchar(50),
+  street varchar(200),
+  Address varchar(300),
+  EnglishAddress varchar(300)
+);
+
+create table JC_Supplier (
+  SupplierId serial primary key,
+  CompanyId int,
+  SupplierName varchar(100),
+  Person varchar(50),
+  Phone varchar(50),
+  Mobile varchar(50),
+  MoneyType varchar(20),
+  BuyUserId int,
+  BuyerName varchar(50),
+  InUserId int,
+  InDate timestamp
+);
+
+-- 供应商供应的货物
+create table JC_SupplierGoods (
+  Id serial primary key,
+  SupplierId int,
+  GoodsId int,
+  GoodsPrice numeric(18,2)
+);
+
+create table HW_GoodsInfo (
+  GoodsId serial primary key,
+  CompanyId int,
+  GoodsCode varchar(100),
+  GoodsName varchar(200),
+  GoodsPrice numeric(18,2)
+);
+
+-- 物流服务的 Excel 导出模板和它的列；DT_PostExcelRow 是可选的订单列
+create table DT_PostExcelTemp (
+  ExcelId serial primary key,
+  CompanyId int,
+  ExpressId int,
+  TempName varchar(100)
+);
+
+create table DT_PostExcelTempDetail (
+  Id serial primary key,
+  ExcelId int,
+  SortNo int,
+  PageNo int,
+  ColName varchar(100),
+  ColValue varchar(100),
+  ColData varchar(200)
+);
+
+create table DT_PostExcelRow (
+  Id serial primary key,
+  ColName varchar(100),
+  ColValue varchar(100)
+);
+
+-- 店铺营销数据
+create table JC_ShopData (
+  Id serial primary key,
+  ShopId int,
+  ODR numeric(18,4),
+  DSRGoods numeric(18,4),
+  DSRPost numeric(18,4),
+  DSRService numeric(18,4),
+  GoodRate numeric(18,4),
+  InDate timestamp,
+  InName varchar(50),
+  InUserId int
+);
+
+-- 从平台接口取来的订单
+create table API_OrderInfo (
+  Id serial primary key,
+  CompanyId int,
+  ShopId int,
+  PlatType int,
+  PlatOrderCode varchar(100),
+  OrderDate timestamp,
+  TotalPrice numeric(18,2),
+  MoneyCode varchar(10),
+  BuyerName varchar(100),
+  RevName varchar(100),
+  RevCountry varchar(100),
+  RevAddr varchar(300),
+  IsAdd int default 0
+);
+
+-- 公司某类操作(导入订单 1、订单处理 2)的锁
+create table JC_SyncLock (
+  CompanyId int,
+  LockType int,
+  UserId int,
+  LockDate timestamp,
+  UnLockDate timestamp,
+  IsLock int,
+  primary key (CompanyId, LockType)
+);
+
 -- 第一个公司和它的管理员 (README: admin / admin123)
 insert into JC_Company (CompanyName, SimpleName, WeightRate, State) values ('示例公司', '示例', 20, 1);
 insert into JC_UserInfo (CompanyId, UserName, Password, Name, UserType, Email) values (1, 'admin', 'admin123', '管理员', 'admin', 'admin@example.com');
@@ -263,6 +489,17 @@ select setval('jc_menulist_menuid_seq', 4);
 
 insert into JC_InnerExpress (Name, Code) values ('顺丰速运', 'SF'), ('中通快递', 'ZTO'), ('圆通速递', 'YTO'), ('申通快递', 'STO'), ('韵达快递', 'YUNDA'), ('EMS', 'EMS');
 
-insert into JC_Country (CompanyId, Code, Name, EnName) values
+insert into JC_Country (CompanyId, Code, Name, EnglishName) values
   (0, 'US', '美国', 'United States'), (0, 'GB', '英国', 'United Kingdom'), (0, 'DE', '德国', 'Germany'),
   (0, 'FR', '法国', 'France'), (0, 'RU', '俄罗斯', 'Russia'), (0, 'BR', '巴西', 'Brazil');
+
+insert into JC_BaseCode (CompanyId, ModuleName, KeyName, Name) values (0, 'SysManage', 'ptlx', '平台类型');
+
+insert into JC_ExpressType (Name) values ('中国邮政'), ('国际快递'), ('专线物流'), ('国内快递');
+
+insert into API_Country (PlatType, Code, Name) values (1, 'US', 'United States'), (1, 'RU', 'Russian Federation'), (3, 'US', 'United States'), (3, 'GB', 'United Kingdom');
+
+insert into DT_PostExcelRow (ColName, ColValue) values
+  ('序号', 'IndexNo'), ('订单号', 'PlatOrderCode'), ('跟踪码', 'TrackCode'), ('收件人', 'RevName'), ('收件人电话', 'RevPhone'),
+  ('收件国家', 'CountryName'), ('收件州省', 'RevProvince'), ('收件城市', 'RevCity'), ('收件地址', 'RevAddr'), ('收件邮编', 'RevPostCode'),
+  ('货物名称', 'GoodsName'), ('数量', 'GoodsNum'), ('重量', 'Weight'), ('申报金额', 'Price'), ('固定值', '0');

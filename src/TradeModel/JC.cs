@@ -11,7 +11,12 @@ namespace TradeModel
         public string SimpleName { get; set; }
         public string Email { get; set; }
         public string Phone { get; set; }
+        public string CompanyCode { get; set; }
+        public string Shen { get; set; }
+        public string Shi { get; set; }
+        public string Qu { get; set; }
         public decimal? WeightRate { get; set; }
+        public decimal? PersonFee { get; set; }
         public int? State { get; set; }
     }
 
@@ -26,7 +31,10 @@ namespace TradeModel
         public string Password { get; set; }
         public string Name { get; set; }
         public string UserType { get; set; }
+        public string UserCode { get; set; }
         public string Email { get; set; }
+        public string Phone { get; set; }
+        public int? State { get; set; }
         public string CompanyName { get; set; }
     }
 
@@ -37,8 +45,18 @@ namespace TradeModel
         public int? UserId { get; set; }
         public int? CompanyId { get; set; }
         public int? DeptId { get; set; }
+        public string UserName { get; set; }
+        public string Password { get; set; }
         public string Name { get; set; }
+        public string UserCode { get; set; }
+        public string Phone { get; set; }
+        public int? State { get; set; }
+        public int? IsRoom { get; set; }
+        public string HuKou { get; set; }
+        public string EmployeeType { get; set; }
+        public DateTime? InDate { get; set; }
         public string WorkDesc { get; set; }
+        public int? RoleId { get; set; }
     }
 
     /// <summary>部门</summary>
@@ -49,6 +67,7 @@ namespace TradeModel
         public int? CompanyId { get; set; }
         public string DeptName { get; set; }
         public string DeptCode { get; set; }
+        public string DeptType { get; set; }
     }
 
     /// <summary>公共字典明细</summary>
@@ -122,6 +141,10 @@ namespace TradeModel
         public int? DeptId { get; set; }
         public string Appkey { get; set; }
         public string DeveKey { get; set; }
+        public string Master { get; set; }
+        public string Buyer { get; set; }
+        public string ShopUser { get; set; }
+        public DateTime? InDate { get; set; }
         public string AccessToken { get; set; }
         public string RefreshToken { get; set; }
         public DateTime? AccessTokenUpdateTime { get; set; }
@@ -160,7 +183,7 @@ namespace TradeModel
         public int? CompanyId { get; set; }
         public string Code { get; set; }
         public string Name { get; set; }
-        public string EnName { get; set; }
+        public string EnglishName { get; set; }
     }
 
     /// <summary>公司使用情况</summary>

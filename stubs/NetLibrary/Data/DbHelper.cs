@@ -55,10 +55,11 @@ namespace NetLibrary.Data
             }
         }
 
-        /// <summary>One page of sql ordered by orderBy (pageIndex from 1), with the count of all its rows.</summary>
+        /// <summary>One page of sql ordered by orderBy (by its first column when empty; pageIndex from 1), with the count of all its rows.</summary>
         public static List<T> QueryPage<T>(string sql, RefParameterCollection where, string orderBy, int pageIndex, int pageSize, out int total, params object[] args) where T : new()
         {
             total = Convert.ToInt32(Scalar("select count(*) from (" + sql + ") t", where, args));
+            if (string.IsNullOrWhiteSpace(orderBy)) orderBy = "1";
             return Query<T>(sql + " order by " + orderBy + " limit " + Math.Max(pageSize, 0) + " offset " + Math.Max(pageIndex - 1, 0) * pageSize, where, args);
         }
 
@@ -107,14 +108,16 @@ namespace NetLibrary.Data
             }
         }
 
-        /// <summary>Inserts entity into table when its key is empty, else updates that row; the columns are its properties of the same names. Returns the key.</summary>
+        /// <summary>Inserts entity into table when its key is empty, else updates that row; the columns are its properties of the same names. Returns the key; entity is left as it is.</summary>
         public static int Save<T>(T entity, string table, string key)
         {
             HashSet<string> columns = Columns(table);
             Dictionary<string, PropertyInfo> map = Properties(typeof(T));
             PropertyInfo keyProp = map[key];
             int id = Convert.ToInt32(keyProp.GetValue(entity) ?? 0);
-            List<PropertyInfo> list = map.Values.Where(p => columns.Contains(p.Name.ToLower()) && !p.Name.Equals(key, StringComparison.OrdinalIgnoreCase)).ToList();
+            // a new row leaves out what is empty, so that the table's defaults apply
+            List<PropertyInfo> list = map.Values.Where(p => columns.Contains(p.Name.ToLower()) && !p.Name.Equals(key, StringComparison.OrdinalIgnoreCase)
+                && (id != 0 || p.GetValue(entity) != null)).ToList();
             object[] args = list.Select(p => p.GetValue(entity)).Concat(new object[] { id }).ToArray();
             string sql;
             if (id == 0)
@@ -127,11 +130,7 @@ namespace NetLibrary.Data
                 sql = "update " + table + " set " + string.Join(",", list.Select((p, i) => p.Name + "=@p" + i))
                     + " where " + key + "=@p" + list.Count + " returning " + key;
             }
-            object o = Scalar(sql, args);
-            if (o == null) return 0;
-            id = Convert.ToInt32(o);
-            keyProp.SetValue(entity, ChangeType(id, keyProp.PropertyType));
-            return id;
+            return Convert.ToInt32(Scalar(sql, args) ?? 0);
         }
 
         static HashSet<string> Columns(string table)

@@ -4,13 +4,10 @@ using System;
 
 namespace NetLibrary.OnlineTrade
 {
-    public class AlibabaApi
+    public class AlibabaApi : OnlineShopApi
     {
-        public string Appkey { get; set; }
-        public string DeveKey { get; set; }
         public string Code { get; set; }
         public string GroupName { get; set; }
-        public string AccessToken { get; set; }
         public string RefreshToken { get; set; }
         public DateTime? AccessTokenUpdateTime { get; set; }
         public DateTime? RefreshTokenSaveTime { get; set; }
@@ -40,6 +37,18 @@ namespace NetLibrary.OnlineTrade
         {
             if (string.IsNullOrEmpty(AccessToken)) rtnErr = "the shop has no access token";
             return "[]";
+        }
+    
+        /// <summary>The page where a seller grants this application access to its shop.</summary>
+        public string GetAuthUrl()
+        {
+            return "https://auth.example/authorize?client_id=" + Appkey + "&site=aliexpress&redirect_uri=urn:ietf:wg:oauth:2.0:oob";
+        }
+
+        /// <summary>The same page for the seller's second site.</summary>
+        public string GetAuthUrl2()
+        {
+            return "https://auth.example/authorize?client_id=" + Appkey + "&site=china&redirect_uri=urn:ietf:wg:oauth:2.0:oob";
         }
     }
 }

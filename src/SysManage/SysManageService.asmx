@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="SysManageService.asmx.cs" Class="TradeManage.SysManage.SysManageService" %>

@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using NetLibrary.Data;
+using TradeModel;
+
+namespace TradeData
+{
+    /// <summary>物流服务和物流商模板</summary>
+    public partial class JC_ExpressService
+    {
+        public static int SaveExpressPost(JC_ExpressPost model)
+        {
+            return DbHelper.Save(model, "JC_ExpressPost", "ExpressPostID");
+        }
+
+        public static void UpdateExpressAddr(int ExpressPostID, int AddrId)
+        {
+            DbHelper.Execute("update JC_ExpressPost set AddrId=@p1 where ExpressPostID=@p0", ExpressPostID, AddrId);
+        }
+
+        public static void DeleteExpress(int ExpressPostID)
+        {
+            DbHelper.Execute("delete from JC_ShopExpress where ExpressPostID=@p0; delete from JC_ExpressPost where ExpressPostID=@p0", ExpressPostID);
+        }
+
+        /// <summary>公司的物流服务；LogisticsId 为 0 时全部，IsAddr 为 1 时只要已设寄件地址的</summary>
+        public static List<JC_ExpressPost> GetListJC_Express(int CompanyID, int LogisticsId, int IsAddr)
+        {
+            return DbHelper.Query<JC_ExpressPost>("select * from JC_ExpressPost where CompanyId=@p0 and (@p1=0 or ExpressID=@p1) and (@p2<>1 or coalesce(AddrId,0)>0) order by ExpressPostID", CompanyID, LogisticsId, IsAddr);
+        }
+
+        public List<JC_ExpressType> GetExpressTypeList()
+        {
+            return DbHelper.Query<JC_ExpressType>("select * from JC_ExpressType order by Id");
+        }
+
+        public List<JC_Express> GetExpressTemp(int LogisticsId)
+        {
+            return DbHelper.Query<JC_Express>("select * from JC_Express where (@p0=0 or LogisticsId=@p0) order by ExpressID", LogisticsId);
+        }
+    }
+
+    /// <summary>导入的快递单号</summary>
+    public partial class JC_ExpressCodeService
+    {
+        /// <summary>导入快递单号，已有的跳过</summary>
+        public static void ImportExpressCode(int CompanyId, int ExpressId, List<string> list)
+        {
+            foreach (string code in list)
+            {
+                if (code.Trim() == "") continue;
+                DbHelper.Execute("insert into JC_ExpressCode (CompanyId, ExpressID, PostCode, IsUse, InDate) select @p0, @p1, @p2, 0, now() where not exists (select 1 from JC_ExpressCode where CompanyId=@p0 and ExpressID=@p1 and PostCode=@p2)", CompanyId, ExpressId, code.Trim());
+            }
+        }
+
+        public static void Delete(int Id)
+        {
+            DbHelper.Execute("delete from JC_ExpressCode where Id=@p0", Id);
+        }
+
+        public static List<JC_ExpressCode> GetListJC_ExpressCode(RefParameterCollection where, int PageIndex, int PageSize, string OrderBy, out int RowCount)
+        {
+            return DbHelper.QueryPage<JC_ExpressCode>("select a.* from JC_ExpressCode a where {where}", where, OrderBy, PageIndex, PageSize, out RowCount);
+        }
+    }
+
+    /// <summary>物流费用模板</summary>
+    public partial class JC_PostFeeService
+    {
+        /// <summary>保存模板和它的重量区间</summary>
+        public static void Save(JC_PostFee model)
+        {
+            int Id = DbHelper.Save(model, "JC_PostFee", "Id");
+            foreach (JC_PostFeeDetail item in model.DetailList ?? new List<JC_PostFeeDetail>())
+            {
+                item.PostFeeId = Id;
+                DbHelper.Save(item, "JC_PostFeeDetail", "Id");
+            }
+        }
+
+        public static void DeletePostFeeDetail(int Id)
+        {
+            DbHelper.Execute("delete from JC_PostFeeDetail where Id=@p0", Id);
+        }
+
+        /// <summary>物流服务的费用模板和重量区间</summary>
+        public static JC_PostFee GetModel(int ExpressID)
+        {
+            JC_PostFee model = DbHelper.First<JC_PostFee>("select * from JC_PostFee where ExpressID=@p0 order by Id limit 1", ExpressID);
+            if (model != null)
+            {
+                model.DetailList = DbHelper.Query<JC_PostFeeDetail>("select * from JC_PostFeeDetail where PostFeeId=@p0 order by SWeight", model.Id);
+            }
+            return model;
+        }
+
+        public static List<JC_PostFee> GetListJC_PostFee(RefParameterCollection where, int PageIndex, int PageSize, string OrderBy, out int RowCount)
+        {
+            return DbHelper.QueryPage<JC_PostFee>("select b.* from JC_ExpressPost a join JC_PostFee b on b.ExpressID=a.ExpressPostID where {where}", where, OrderBy, PageIndex, PageSize, out RowCount);
+        }
+    }
+
+    /// <summary>国家</summary>
+    public partial class JC_CountryService
+    {
+        public static int Save(JC_Country model)
+        {
+            return DbHelper.Save(model, "JC_Country", "Id");
+        }
+
+        public static void Delete(int Id)
+        {
+            DbHelper.Execute("delete from JC_Country where Id=@p0", Id);
+        }
+
+        public static List<JC_Country> GetListJC_Country(RefParameterCollection where, int PageIndex, int PageSize, string OrderBy, out int RowCount)
+        {
+            return DbHelper.QueryPage<JC_Country>("select a.* from JC_Country a where {where}", where, OrderBy, PageIndex, PageSize, out RowCount);
+        }
+
+        /// <summary>公司里别的国家已用这个名称时为 true</summary>
+        public static bool CheckName(int Id, int CompanyID, string Name)
+        {
+            return System.Convert.ToInt32(DbHelper.Scalar("select count(*) from JC_Country where Name=@p2 and CompanyId=@p1 and Id<>@p0", Id, CompanyID, Name)) > 0;
+        }
+
+        public static bool CheckCode(int Id, int CompanyID, string Code)
+        {
+            return System.Convert.ToInt32(DbHelper.Scalar("select count(*) from JC_Country where Code=@p2 and CompanyId=@p1 and Id<>@p0", Id, CompanyID, Code)) > 0;
+        }
+    }
+}
