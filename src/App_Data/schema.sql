@@ -471,6 +471,24 @@ create table JC_SyncLock (
   primary key (CompanyId, LockType)
 );
 
+-- 请假：State 0 待部门审批，1 待公司审批，2 已完成
+create table OA_Leave (
+  Id serial primary key,
+  InUserId int,
+  InName varchar(50),
+  InDate timestamp,
+  LeaveType varchar(50),
+  SDate timestamp,
+  EDate timestamp,
+  Days numeric,
+  Reason text,
+  DeptUserId int,
+  DeptAgree int,
+  CompanyUserId int,
+  CompanyAgree int,
+  State int default 0
+);
+
 -- 第一个公司和它的管理员 (README: admin / admin123)
 insert into JC_Company (CompanyName, SimpleName, WeightRate, State) values ('示例公司', '示例', 20, 1);
 insert into JC_UserInfo (CompanyId, UserName, Password, Name, UserType, Email) values (1, 'admin', 'admin123', '管理员', 'admin', 'admin@example.com');

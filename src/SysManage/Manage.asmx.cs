@@ -127,7 +127,7 @@ namespace TradeManage.SysManage
             }
             else if (Type==2)
             {
-                percl.Add("(DeptUserId", "=", userID, "or", DbType.Int32);
+                percl.Add("(DeptUserId", "=", userID, DbType.Int32);
                 percl.Add("CompanyUserId", "=", userID, "or", ")", DbType.Int32);
             }
             if (Sdate != null)

@@ -67,4 +67,48 @@ namespace TradeModel
         public int? InUserId { get; set; }
         public DateTime? InDate { get; set; }
     }
+
+    /// <summary>请假：State 0 待部门审批，1 待公司审批，2 已完成</summary>
+    [Serializable]
+    public class OA_Leave
+    {
+        public int? Id { get; set; }
+        public int? InUserId { get; set; }
+        public string InName { get; set; }
+        public DateTime? InDate { get; set; }
+        public string LeaveType { get; set; }
+        public DateTime? SDate { get; set; }
+        public DateTime? EDate { get; set; }
+        public decimal? Days { get; set; }
+        public string Reason { get; set; }
+        public int? DeptUserId { get; set; }
+        public int? DeptAgree { get; set; }
+        public int? CompanyUserId { get; set; }
+        public int? CompanyAgree { get; set; }
+        public int? State { get; set; }
+        public int? Num { get; set; }
+        public string DoState { get; set; }
+    }
+
+    /// <summary>审批人</summary>
+    [Serializable]
+    public class OA_DeptCharge
+    {
+        public int? UserId { get; set; }
+        public string Name { get; set; }
+        public int? DeptId { get; set; }
+        public string DeptName { get; set; }
+    }
+
+    /// <summary>弹窗消息</summary>
+    [Serializable]
+    public class JC_OpenMess
+    {
+        public int? Id { get; set; }
+        public int? UserId { get; set; }
+        public string UserType { get; set; }
+        public string Content { get; set; }
+        public int? IsRead { get; set; }
+        public DateTime? OpenDate { get; set; }
+    }
 }
