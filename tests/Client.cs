@@ -63,6 +63,21 @@ namespace TradeManage.Tests
             return Convert.ToInt32(Sql(sql, args));
         }
 
+        /// <summary>Writes rows (the first names the columns) as an Excel file under the web root; returns its path from there.</summary>
+        public static string SaveExcel(bool xlsx, params string[][] rows)
+        {
+            NPOI.SS.UserModel.IWorkbook book = xlsx ? (NPOI.SS.UserModel.IWorkbook)new NPOI.XSSF.UserModel.XSSFWorkbook() : new NPOI.HSSF.UserModel.HSSFWorkbook();
+            NPOI.SS.UserModel.ISheet sheet = book.CreateSheet("s");
+            for (int r = 0; r < rows.Length; r++)
+                for (int c = 0; c < rows[r].Length; c++)
+                    (sheet.GetRow(r) ?? sheet.CreateRow(r)).CreateCell(c).SetCellValue(rows[r][c]);
+            string name = "ServerCookies/" + Guid.NewGuid().ToString("N") + (xlsx ? ".xlsx" : ".xls");
+            string path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src", name);
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+            using (System.IO.FileStream fs = System.IO.File.Create(path)) book.Write(fs);
+            return name;
+        }
+
         public static string Unique(string prefix)
         {
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);

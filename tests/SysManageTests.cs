@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using NPOI.HSSF.UserModel;
 using Xunit;
 
 namespace TradeManage.Tests
@@ -155,19 +153,6 @@ namespace TradeManage.Tests
             Assert.Equal(1, Client.SqlInt("select count(*) from DT_OrderInfo where PlatOrderCode=@p0", code));
         }
 
-        static string Xls(params string[] codes)
-        {
-            HSSFWorkbook book = new HSSFWorkbook();
-            NPOI.SS.UserModel.ISheet sheet = book.CreateSheet("s");
-            sheet.CreateRow(0).CreateCell(0).SetCellValue("快递单号");
-            for (int i = 0; i < codes.Length; i++) sheet.CreateRow(i + 1).CreateCell(0).SetCellValue(codes[i]);
-            string name = "ServerCookies/" + Guid.NewGuid().ToString("N") + ".xls";
-            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src", name);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (FileStream fs = File.Create(path)) book.Write(fs);
-            return name;
-        }
-
         [Fact]
         public void CouriersAndPostage()
         {
@@ -183,7 +168,7 @@ namespace TradeManage.Tests
             Assert.NotNull((int?)Call("GetListShopExpress", new { ShopId = shopId }).Single(p => (int)p["ExpressPostID"] == postId)["Id"]);
 
             Assert.Equal("要导入的文件路径不存在", (string)Call("ImportExpressCode", new { FileName = "none.xls", ExpressId = postId }));
-            Assert.Equal("", (string)Call("ImportExpressCode", new { FileName = Xls("RR1", "RR2", "RR1"), ExpressId = postId }));
+            Assert.Equal("", (string)Call("ImportExpressCode", new { FileName = Client.SaveExcel(false, new[] { "快递单号" }, new[] { "RR1" }, new[] { "RR2" }, new[] { "RR1" }), ExpressId = postId }));
             JToken codes = Call("GetListJC_ExpressCode", new { ExpressID = postId, IsUse = 0, PostCode = "", PageIndex = 1, PageSize = 10 });
             Assert.Equal(2, (int)codes["RowCount"]);
             Call("DeleteExpressCode", new { Id = (int)codes["DataSource"][0]["Id"] });

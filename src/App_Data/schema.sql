@@ -397,13 +397,217 @@ create table JC_SupplierGoods (
   GoodsPrice numeric(18,2)
 );
 
+-- 货物；GoodsNum 是各规格库存之和
 create table HW_GoodsInfo (
   GoodsId serial primary key,
   CompanyId int,
+  SortId int,
+  SortName varchar(100),
   GoodsCode varchar(100),
+  GoodsOldCode varchar(100),
   GoodsName varchar(200),
-  GoodsPrice numeric(18,2)
+  Supplier int,
+  IsGYS int,
+  GoodsPrice numeric(18,2),
+  InPrice numeric(18,2),
+  NowPrice numeric(18,2),
+  PostPrice numeric(18,2),
+  Weight numeric(18,2),
+  Solid int,
+  GoodsNum int default 0,
+  NoGoods int default 0,
+  State int default 1,
+  GoodsImageIds varchar(500),
+  FirstImgUrl varchar(300),
+  InDate timestamp,
+  UpdateDate timestamp,
+  UpdateName varchar(50)
 );
+
+-- 货物的规格；GoodsNum 库存，GoodsInNum 采购在途，GoodsPlanNum 订单需求，GoodsLockNum 订单锁定
+create table HW_GoodsDetail (
+  DetailId serial primary key,
+  GoodsId int,
+  TypeCode varchar(20),
+  TypeDesc varchar(200),
+  SKU1 varchar(100),
+  SKU2 varchar(100),
+  SKU3 varchar(100),
+  SKU4 varchar(100),
+  SKU5 varchar(100),
+  SKU6 varchar(100),
+  SKU7 varchar(100),
+  SKU8 varchar(100),
+  Price numeric(18,2),
+  PostPrice numeric(18,2),
+  Weight numeric(18,2),
+  Solid int,
+  GoodsNum int default 0,
+  GoodsInNum int default 0,
+  GoodsLockNum int default 0,
+  GoodsOutNum int default 0,
+  GoodsPlanNum int default 0,
+  GoodsImageIds varchar(500),
+  FirstImgUrl varchar(300)
+);
+
+create table HW_GoodsSort (
+  SortId serial primary key,
+  CompanyId int,
+  SortName varchar(100),
+  SortCode varchar(20),
+  EnglishCode varchar(20),
+  ParentId int default 0,
+  ParentCode varchar(50),
+  ParentSort varchar(20),
+  Layer int,
+  SortNo varchar(20)
+);
+
+-- 库位上的一批库存：入库时生成，出库时减少
+create table HW_GoodsInList (
+  InId serial primary key,
+  DetailId int,
+  StoreId int default 0,
+  PostionId int default 0,
+  ChaseId int,
+  GoodsNum int default 0,
+  GoodsLockNum int default 0,
+  Price numeric(18,2),
+  PostPrice numeric(18,2),
+  InDate timestamp,
+  InUserId int
+);
+
+create table HW_BuyLink (
+  LinkId serial primary key,
+  GoodsId int,
+  LinkUrl varchar(500),
+  LinkName varchar(100)
+);
+
+-- 货物在哪些店铺上架
+create table HW_Shop (
+  Id serial primary key,
+  GoodsId int,
+  ShopId int
+);
+
+create table HW_GoodsOutRecord (
+  OutId serial primary key,
+  CompanyId int,
+  OutCode varchar(50),
+  OutNum int,
+  Remark varchar(200),
+  InDate timestamp,
+  InUserId int
+);
+
+create table HW_GoodsOutDetail (
+  Id serial primary key,
+  OutId int,
+  DetailId int,
+  StoreId int,
+  PostionId int,
+  OutNum int
+);
+
+-- 出库取自哪批库存
+create table HW_GoodsOutInnerIn (
+  Id serial primary key,
+  OutDetailId int,
+  InId int,
+  Num int
+);
+
+create table HW_GoodsInRecord (
+  Id serial primary key,
+  CompanyId int,
+  InCode varchar(50),
+  InNum int,
+  Remark varchar(200),
+  InDate timestamp,
+  InUserId int
+);
+
+create table HW_GoodsInRecordDetail (
+  Id serial primary key,
+  InId int,
+  DetailId int,
+  StoreId int,
+  PostionId int,
+  InNum int,
+  Price numeric(18,2)
+);
+
+-- 仓库和库位
+create table CK_StoreHouse (
+  StoreId serial primary key,
+  CompanyId int,
+  StoreName varchar(100),
+  StoreCode varchar(50)
+);
+
+create table CK_StorePostion (
+  PostionId serial primary key,
+  CompanyId int,
+  StoreId int,
+  PostionCode varchar(50),
+  PostionDesc varchar(200)
+);
+
+-- 货物属性和它的值
+create table JC_Property (
+  Id serial primary key,
+  CompanyId int,
+  PropertyName varchar(100)
+);
+
+create table JC_PropertyDetail (
+  Id serial primary key,
+  CompanyId int,
+  PropertyId int,
+  DetailName varchar(100)
+);
+
+-- 商品对比：一组对手产品和它们的成交记录
+create table CP_ProductCompare (
+  Id serial primary key,
+  CompanyId int,
+  CompareName varchar(100),
+  PlatId int,
+  IsUse int default 1,
+  InDate timestamp,
+  InUserId int
+);
+
+create table CP_ProductCompareDetail (
+  Id serial primary key,
+  CompareId int,
+  ProductId varchar(100),
+  ProductDesc varchar(200)
+);
+
+create table CP_ProductCompareRecord (
+  Id serial primary key,
+  DetailId int,
+  rid varchar(100),
+  memberid varchar(100),
+  name varchar(100),
+  countryName varchar(100),
+  price numeric(18,2),
+  quantity int,
+  date timestamp
+);
+
+-- SQL Server 的 isnull，和货物的可用库存(库存 + 在途 - 需求)
+create function isnull(anycompatible, anycompatible) returns anycompatible as 'select coalesce($1, $2)' language sql immutable;
+
+create schema dbo;
+
+create function dbo.GetGoodsNum(int) returns int as
+  'select coalesce(sum(coalesce(GoodsNum,0) + coalesce(GoodsInNum,0) - coalesce(GoodsPlanNum,0)), 0)::int from HW_GoodsDetail where GoodsId = $1'
+  language sql stable;
 
 -- 物流服务的 Excel 导出模板和它的列；DT_PostExcelRow 是可选的订单列
 create table DT_PostExcelTemp (

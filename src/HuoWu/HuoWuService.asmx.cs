@@ -1054,7 +1054,7 @@ namespace TradeManage.HuoWu
                 parameters.Add("InDate", ">=", SDate, System.Data.DbType.DateTime);
 
             if (EDate != null)
-                parameters.Add("EDate", "<", EDate.Value.AddDays(1), System.Data.DbType.DateTime);
+                parameters.Add("InDate", "<", EDate.Value.AddDays(1), System.Data.DbType.DateTime);
 
             #endregion
 
@@ -1887,7 +1887,7 @@ namespace TradeManage.HuoWu
                 parameters.Add("InDate", ">=", SDate, System.Data.DbType.DateTime);
 
             if (EDate != null)
-                parameters.Add("EDate", "<", EDate.Value.AddDays(1), System.Data.DbType.DateTime);
+                parameters.Add("InDate", "<", EDate.Value.AddDays(1), System.Data.DbType.DateTime);
 
             #endregion
 

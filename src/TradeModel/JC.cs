@@ -149,6 +149,7 @@ namespace TradeModel
         public string RefreshToken { get; set; }
         public DateTime? AccessTokenUpdateTime { get; set; }
         public DateTime? RefreshTokenSaveTime { get; set; }
+        public bool IsCheck { get; set; }
     }
 
     /// <summary>上传的文件</summary>

@@ -217,18 +217,6 @@ namespace TradeModel
         public decimal? GoodsPrice { get; set; }
     }
 
-    /// <summary>货物</summary>
-    [Serializable]
-    public class HW_Goods
-    {
-        public int? GoodsId { get; set; }
-        public int? CompanyId { get; set; }
-        public string GoodsCode { get; set; }
-        public string GoodsName { get; set; }
-        public decimal? GoodsPrice { get; set; }
-        public string SupplierId { get; set; }
-    }
-
     /// <summary>物流商的 Excel 导出模板</summary>
     [Serializable]
     public class DT_PostExcelTemp

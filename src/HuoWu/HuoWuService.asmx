@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="HuoWuService.asmx.cs" Class="TradeManage.HuoWu.HuoWuService" %>
