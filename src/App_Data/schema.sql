@@ -224,7 +224,8 @@ create table JC_Country (
   CompanyId int,
   Code varchar(10),
   Name varchar(100),
-  EnglishName varchar(100)
+  EnglishName varchar(100),
+  IsFba int default 0
 );
 
 create table LY_Templete (
@@ -545,7 +546,10 @@ create table CK_StoreHouse (
   StoreId serial primary key,
   CompanyId int,
   StoreName varchar(100),
-  StoreCode varchar(50)
+  StoreCode varchar(50),
+  UseShop varchar(500),
+  UseCountry varchar(500),
+  IsUse int default 1
 );
 
 create table CK_StorePostion (
@@ -553,7 +557,41 @@ create table CK_StorePostion (
   CompanyId int,
   StoreId int,
   PostionCode varchar(50),
-  PostionDesc varchar(200)
+  PostionDesc varchar(200),
+  IsLS int default 0
+);
+
+-- 扫描记录
+create table HW_ScanImportRecord (
+  Id serial primary key,
+  CompanyId int,
+  Title varchar(100),
+  ScanType int,
+  ScanContent text,
+  InDate timestamp,
+  InUserId int
+);
+
+-- 物流商的运单账单和它的明细
+create table WL_TrackCompare (
+  Id serial primary key,
+  Year int,
+  Month int,
+  Name varchar(100),
+  PostId int,
+  InDate timestamp,
+  InUserId int
+);
+
+create table WL_TrackCompareDetail (
+  Id serial primary key,
+  MasterId int,
+  TrackCode varchar(100),
+  OrderCode varchar(100),
+  Weight numeric(18,3),
+  Fee numeric(18,2),
+  State int default 0,
+  InDate timestamp
 );
 
 -- 货物属性和它的值
@@ -711,9 +749,9 @@ select setval('jc_menulist_menuid_seq', 4);
 
 insert into JC_InnerExpress (Name, Code) values ('顺丰速运', 'SF'), ('中通快递', 'ZTO'), ('圆通速递', 'YTO'), ('申通快递', 'STO'), ('韵达快递', 'YUNDA'), ('EMS', 'EMS');
 
-insert into JC_Country (CompanyId, Code, Name, EnglishName) values
-  (0, 'US', '美国', 'United States'), (0, 'GB', '英国', 'United Kingdom'), (0, 'DE', '德国', 'Germany'),
-  (0, 'FR', '法国', 'France'), (0, 'RU', '俄罗斯', 'Russia'), (0, 'BR', '巴西', 'Brazil');
+insert into JC_Country (CompanyId, Code, Name, EnglishName, IsFba) values
+  (0, 'US', '美国', 'United States', 1), (0, 'GB', '英国', 'United Kingdom', 1), (0, 'DE', '德国', 'Germany', 1),
+  (0, 'FR', '法国', 'France', 1), (0, 'RU', '俄罗斯', 'Russia', 0), (0, 'BR', '巴西', 'Brazil', 0);
 
 insert into JC_BaseCode (CompanyId, ModuleName, KeyName, Name) values (0, 'SysManage', 'ptlx', '平台类型');
 

@@ -10,7 +10,7 @@ namespace TradeData
     public partial class HuoWuData
     {
         /// <summary>规格的库存加 num，货物的库存随之重算</summary>
-        static void AddStock(int DetailId, int num)
+        internal static void AddStock(int DetailId, int num)
         {
             DbHelper.Execute(@"update HW_GoodsDetail set GoodsNum=coalesce(GoodsNum,0)+@p1 where DetailId=@p0;
                 update HW_GoodsInfo g set GoodsNum=(select sum(coalesce(GoodsNum,0)) from HW_GoodsDetail where GoodsId=g.GoodsId) where GoodsId=(select GoodsId from HW_GoodsDetail where DetailId=@p0)", DetailId, num);

@@ -78,6 +78,11 @@ namespace TradeModel
         public int? StoreId { get; set; }
         public int? PostionId { get; set; }
         public string PostionCode { get; set; }
+        public string StoreName { get; set; }
+        public string GoodsCode { get; set; }
+        public string GoodsName { get; set; }
+        public string SKU1 { get; set; }
+        public string TypeDesc { get; set; }
         public int? ChaseId { get; set; }
         public int? GoodsNum { get; set; }
         public int? GoodsLockNum { get; set; }
@@ -445,5 +450,8 @@ namespace TradeModel
         public string StoreName { get; set; }
         public string PostionDesc { get; set; }
         public string pk { get; set; }
+        public string NewPostionCode { get; set; }
+        public int? OutNum { get; set; }
+        public string IsOut { get; set; }
     }
 }

@@ -185,6 +185,8 @@ namespace TradeModel
         public string Code { get; set; }
         public string Name { get; set; }
         public string EnglishName { get; set; }
+        public int? IsFba { get; set; }
+        public bool IsCheck { get; set; }
     }
 
     /// <summary>公司使用情况</summary>

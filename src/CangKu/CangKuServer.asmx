@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="CangKuServer.asmx.cs" Class="TradeManage.CangKu.CangKuServer" %>
