@@ -168,8 +168,17 @@ create table DT_OrderInfo (
   OrderDate timestamp,
   TotalPrice numeric(18,2),
   MoneyCode varchar(10),
+  BuyDate timestamp,
   InUserId int,
   InDate timestamp
+);
+
+-- 订单的货物
+create table DT_OrderGoods (
+  Id serial primary key,
+  OrderId int,
+  DetailId int,
+  GoodsNum int
 );
 
 -- 买家留言
@@ -420,6 +429,7 @@ create table HW_GoodsInfo (
   State int default 1,
   GoodsImageIds varchar(500),
   FirstImgUrl varchar(300),
+  Remark varchar(500),
   InDate timestamp,
   UpdateDate timestamp,
   UpdateName varchar(50)
@@ -448,6 +458,7 @@ create table HW_GoodsDetail (
   GoodsLockNum int default 0,
   GoodsOutNum int default 0,
   GoodsPlanNum int default 0,
+  NoGoods int default 0,
   GoodsImageIds varchar(500),
   FirstImgUrl varchar(300)
 );
@@ -636,6 +647,93 @@ create table CP_ProductCompareRecord (
   price numeric(18,2),
   quantity int,
   date timestamp
+);
+
+-- 采购单：State 0 待审批，1 通过，2 未通过，3 差异入库；GoodsState 0 未到货，1 部分到货，2 已到货，3 异常
+create table CG_Purchase (
+  ChaseId serial primary key,
+  CompanyId int,
+  ChaseCode varchar(50),
+  BuyCode varchar(100),
+  Supplier varchar(100),
+  SupplierName varchar(100),
+  Account varchar(100),
+  GoodsNum int,
+  GoodsMoney numeric(18,2),
+  State int default 0,
+  GoodsState int default 0,
+  PostState int default 0,
+  CheckUid int,
+  CheckContent varchar(500),
+  IsCheck int default 0,
+  IsFactory int default 0,
+  IsBH int default 0,
+  IsZJ int default 0,
+  IsDelete int default 0,
+  PostionId int,
+  Remark varchar(500),
+  ErrorInfo varchar(1000),
+  BuyDate timestamp default now(),
+  DoneDate timestamp,
+  PostDate timestamp,
+  InDate timestamp,
+  InUserId int,
+  InName varchar(50)
+);
+
+create table CG_PurchaseGoods (
+  Id serial primary key,
+  ChaseId int,
+  GoodsCode varchar(100),
+  GoodsDetailId int,
+  GoodsNum int,
+  GoodsPrice numeric(18,2),
+  InGoodsNum int default 0
+);
+
+create table CG_PurchasePost (
+  Id serial primary key,
+  ChaseId int,
+  PostName varchar(100),
+  PostCode varchar(100),
+  PostInfo text
+);
+
+-- 采购入库记录：State 1 入库，2 异常，3 差异入库
+create table CG_ChaseInStore (
+  Id serial primary key,
+  ChaseId int,
+  GoodsDetailId int,
+  StoreId int,
+  GoodsNum int,
+  AddNum int,
+  Price numeric(18,2),
+  State int,
+  ErrorDesc varchar(200),
+  IsCG int,
+  DoResult varchar(200),
+  InDate timestamp,
+  InUserId int
+);
+
+-- 货物库存变动：ChageType 1 入库，2 出库，3 采购在途
+create table HW_Log (
+  Id serial primary key,
+  DetailId int,
+  ChageType int,
+  ChangeNum int,
+  InName varchar(50),
+  InDate timestamp
+);
+
+-- 货物分给哪个采购员
+create table CG_GoodsMate (
+  Id serial primary key,
+  CompanyId int,
+  GoodsId int,
+  Supplier int,
+  BuyUserId int,
+  BuyerName varchar(50)
 );
 
 -- SQL Server 的 isnull，和货物的可用库存(库存 + 在途 - 需求)

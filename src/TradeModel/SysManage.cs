@@ -202,6 +202,7 @@ namespace TradeModel
         public string MoneyType { get; set; }
         public int? BuyUserId { get; set; }
         public string BuyerName { get; set; }
+        public int? GoodsNum { get; set; }
         public int? InUserId { get; set; }
         public DateTime? InDate { get; set; }
         public List<HW_Goods> GoodsList { get; set; }

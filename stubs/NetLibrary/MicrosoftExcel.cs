@@ -45,6 +45,38 @@ namespace NetLibrary
             return dt;
         }
 
+        /// <summary>A comma-separated text file (UTF-8); its first line names the columns, a field may be quoted with ".</summary>
+        public DataTable GetdataFromCVS2(string FilePath)
+        {
+            DataTable dt = new DataTable();
+            string[] lines = File.ReadAllLines(FilePath, System.Text.Encoding.UTF8);
+            for (int i = 0; i < lines.Length; i++)
+            {
+                if (lines[i].Trim() == "") continue;
+                System.Collections.Generic.List<string> fields = new System.Collections.Generic.List<string>();
+                System.Text.StringBuilder field = new System.Text.StringBuilder();
+                bool quoted = false;
+                string line = lines[i];
+                for (int c = 0; c < line.Length; c++)
+                {
+                    if (line[c] == '"' && quoted && c + 1 < line.Length && line[c + 1] == '"') { field.Append('"'); c++; }
+                    else if (line[c] == '"') quoted = !quoted;
+                    else if (line[c] == ',' && !quoted) { fields.Add(field.ToString()); field.Clear(); }
+                    else field.Append(line[c]);
+                }
+                fields.Add(field.ToString());
+                if (dt.Columns.Count == 0)
+                {
+                    foreach (string name in fields) dt.Columns.Add(dt.Columns.Contains(name.Trim()) ? "Column" + dt.Columns.Count : name.Trim());
+                    continue;
+                }
+                DataRow row = dt.NewRow();
+                for (int c = 0; c < dt.Columns.Count && c < fields.Count; c++) row[c] = fields[c];
+                dt.Rows.Add(row);
+            }
+            return dt;
+        }
+
         /// <summary>Writes the columns of dt as an .xls file under ExcelFiles/ of the web site; returns its path from the site's root.</summary>
         public string Export(DataTable dt, TableColumnCollection cols)
         {

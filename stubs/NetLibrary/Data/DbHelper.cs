@@ -108,22 +108,26 @@ namespace NetLibrary.Data
             }
         }
 
-        /// <summary>Inserts entity into table when its key is empty, else updates that row; the columns are its properties of the same names. Returns the key; entity is left as it is.</summary>
+        /// <summary>Inserts entity into table when its key is empty, else updates that row; the columns are its properties of the same names that are not null. Returns the key; entity is left as it is.</summary>
         public static int Save<T>(T entity, string table, string key)
         {
             HashSet<string> columns = Columns(table);
             Dictionary<string, PropertyInfo> map = Properties(typeof(T));
             PropertyInfo keyProp = map[key];
             int id = Convert.ToInt32(keyProp.GetValue(entity) ?? 0);
-            // a new row leaves out what is empty, so that the table's defaults apply
+            // what is empty is left out: a new row takes the table's defaults, a row changed keeps what it had
             List<PropertyInfo> list = map.Values.Where(p => columns.Contains(p.Name.ToLower()) && !p.Name.Equals(key, StringComparison.OrdinalIgnoreCase)
-                && (id != 0 || p.GetValue(entity) != null)).ToList();
+                && p.GetValue(entity) != null).ToList();
             object[] args = list.Select(p => p.GetValue(entity)).Concat(new object[] { id }).ToArray();
             string sql;
+            if (id != 0 && list.Count == 0)
+            {
+                return id;
+            }
             if (id == 0)
             {
-                sql = "insert into " + table + " (" + string.Join(",", list.Select(p => p.Name)) + ") values ("
-                    + string.Join(",", list.Select((p, i) => "@p" + i)) + ") returning " + key;
+                sql = "insert into " + table + (list.Count == 0 ? " default values" : " (" + string.Join(",", list.Select(p => p.Name)) + ") values ("
+                    + string.Join(",", list.Select((p, i) => "@p" + i)) + ")") + " returning " + key;
             }
             else
             {

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="CGService.asmx.cs" Class="TradeManage.CaiGou.CaiGouService" %>
