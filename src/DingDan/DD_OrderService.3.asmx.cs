@@ -6,6 +6,7 @@ using System.Web.Services;
 using System.Web.Services.Protocols;
 using System.Web.Script.Serialization;
 using System.Security.Cryptography;
+using NetLibrary;
 using NetLibrary.Data;
 using NetLibrary.ReportPrint;
 using TradeData;

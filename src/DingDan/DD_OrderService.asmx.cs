@@ -29,7 +29,7 @@ namespace TradeManage.DingDan
     [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
     [System.ComponentModel.ToolboxItem(false)]
      [System.Web.Script.Services.ScriptService]
-    public class DD_OrderService : System.Web.Services.WebService
+    public partial class DD_OrderService : System.Web.Services.WebService
     {
 
         [WebMethod]

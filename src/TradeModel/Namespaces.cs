@@ -1,0 +1,3 @@
+// Namespaces that order pieces import and take nothing from yet.
+namespace TradeModel.Cached { public static class CachedNamespace { } }
+namespace TradeManage.ExpressPost { public static class ExpressPostNamespace { } }
