@@ -108,6 +108,7 @@ create table JC_FriendCode (
   Remark varchar(200)
 );
 
+-- 店铺；LevelGrade 是配货排序用的店铺等级
 create table JC_Shop (
   ShopId serial primary key,
   CompanyId int,
@@ -123,7 +124,8 @@ create table JC_Shop (
   AccessToken varchar(200),
   RefreshToken varchar(200),
   AccessTokenUpdateTime timestamp,
-  RefreshTokenSaveTime timestamp
+  RefreshTokenSaveTime timestamp,
+  LevelGrade int default 1
 );
 
 -- 弹窗消息
@@ -170,15 +172,108 @@ create table DT_OrderInfo (
   MoneyCode varchar(10),
   BuyDate timestamp,
   InUserId int,
-  InDate timestamp
+  InDate timestamp,
+  PlatId int,
+  OrderCode varchar(100),
+  State int default 0,
+  MateState int default 0,
+  PrintState int default 0,
+  PostState int default 0,
+  MoneyState int default 0,
+  PrintDate timestamp,
+  PostDate timestamp,
+  OrderOutDate timestamp,
+  IsJoin int default 0,
+  IsSDan int,
+  SaleState int,
+  IsSpare int default 0,
+  IsFba int default 0,
+  OrderLevel int default 0,
+  RMBPrice numeric(18,2),
+  MatePrice numeric(18,4),
+  MatePostPrice numeric(18,4)
 );
 
--- 订单的货物
+-- 订单的收件人和物流(每单一行)；Post 是物流服务 JC_ExpressPost.ExpressPostID(0 未选)，PostInfo 是买家选的物流，
+-- OnlinePostId 是速卖通线上物流服务，SendAddr>0 有返回地址，IsLeaveWord=1 有买家留言，ErrorInfo 地址问题，PostError 物流异常
+create table DT_OrderXXInfo (
+  OrderId int primary key,
+  RevName varchar(100),
+  RevPhone varchar(50),
+  RevMoblie varchar(50),
+  RevCountry varchar(100),
+  CountryName varchar(100),
+  CountryCode varchar(10),
+  RevProvince varchar(100),
+  RevCity varchar(100),
+  RevArea varchar(100),
+  RevAddr varchar(500),
+  RevPostCode varchar(20),
+  Post int default 0,
+  PostInfo varchar(100),
+  OnlinePostId varchar(100),
+  LogisticsId int,
+  TrackCode varchar(100),
+  TrackState int default 0,
+  TotalWeight numeric(18,2),
+  PostFee numeric(18,2),
+  SendAddr int default 0,
+  IsLeaveWord int default 0,
+  ErrorInfo varchar(500),
+  PostError varchar(500)
+);
+
+-- 订单的货物；GoodsSKU、GoodsName 是平台上的，DetailId 是匹配到的规格(匹配前空)，LockNum 已锁定的库存数
 create table DT_OrderGoods (
   Id serial primary key,
   OrderId int,
   DetailId int,
-  GoodsNum int
+  GoodsNum int,
+  GoodsSKU varchar(100),
+  GoodsName varchar(300),
+  LockNum int default 0
+);
+
+-- 订单货物锁定的库存：取自哪一批(InId)多少件
+create table DT_OrderGoodsOutList (
+  Id serial primary key,
+  OrderGoodsId int,
+  OrderId int,
+  InId int,
+  LockNum int,
+  Price numeric(18,2),
+  PostPrice numeric(18,2)
+);
+
+-- 拆分发包的包裹
+create table DT_OrderSpare (
+  SpareId serial primary key,
+  OrderId int,
+  OrderCode varchar(100),
+  TrackCode varchar(100)
+);
+
+-- 订单申请到的跟踪号(重量克)
+create table DT_TrackCodeApply (
+  Id serial primary key,
+  OrderId int,
+  TrackCode varchar(100),
+  Weight int,
+  InDate timestamp
+);
+
+-- 订单配货的排序，按 SortNo：SortType 1 订单优先级，2 订单日期，3 店铺等级，4 金额
+create table DT_LevelConfig (
+  Id serial primary key,
+  CompanyId int,
+  SortType int,
+  SortNo int
+);
+
+-- 速卖通的线上物流服务
+create table JC_OnlineLogistics (
+  logisticsServiceId varchar(100) primary key,
+  logisticsServiceName varchar(200)
 );
 
 -- 买家留言
@@ -552,7 +647,7 @@ create table HW_GoodsInRecordDetail (
   Price numeric(18,2)
 );
 
--- 仓库和库位
+-- 仓库和库位；StoreType 2 是 FBA 仓，只给 UseShop 的店铺、UseCountry 的国家用(逗号列表)
 create table CK_StoreHouse (
   StoreId serial primary key,
   CompanyId int,
@@ -560,7 +655,8 @@ create table CK_StoreHouse (
   StoreCode varchar(50),
   UseShop varchar(500),
   UseCountry varchar(500),
-  IsUse int default 1
+  IsUse int default 1,
+  StoreType int default 0
 );
 
 create table CK_StorePostion (
@@ -744,6 +840,10 @@ create schema dbo;
 create function dbo.GetGoodsNum(int) returns int as
   'select coalesce(sum(coalesce(GoodsNum,0) + coalesce(GoodsInNum,0) - coalesce(GoodsPlanNum,0)), 0)::int from HW_GoodsDetail where GoodsId = $1'
   language sql stable;
+
+-- SQL Server 把日期和数字比较时，数字是 1900-01-01 起的天数(订单匹配的 a.OrderDate >= 0)
+create function datetime_ge_days(timestamp, int) returns boolean as 'select $1 >= timestamp ''1900-01-01'' + $2 * interval ''1 day''' language sql immutable;
+create operator >= (leftarg = timestamp, rightarg = int, function = datetime_ge_days);
 
 -- 物流服务的 Excel 导出模板和它的列；DT_PostExcelRow 是可选的订单列
 create table DT_PostExcelTemp (

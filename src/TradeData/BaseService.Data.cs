@@ -66,10 +66,17 @@ namespace TradeData
                 (select count(*) from JC_OpenMess where UserId=@p1 and IsRead=0) as MessNum", CompanyId, UserId);
         }
 
-        /// <summary>公司的物流方式(LogisticsId 为 0 时全部)；Id 和 ExpressID 都是物流方式的 id</summary>
+        /// <summary>公司的物流方式(LogisticsId 为 0 时全部)；Id 和 ExpressID 都是物流方式的 id，带它的物流的打印模板</summary>
         public List<JC_ExpressDetail> GetExpressPostList(int CompanyId, int LogisticsId)
         {
-            return DbHelper.Query<JC_ExpressDetail>("select ExpressPostID as Id, ExpressPostID as ExpressID, Name from JC_ExpressPost where CompanyId=@p0 and (@p1=0 or ExpressID=@p1) order by ExpressPostID", CompanyId, LogisticsId);
+            return DbHelper.Query<JC_ExpressDetail>(@"select p.ExpressPostID as Id, p.ExpressPostID as ExpressID, p.Name, e.PrintTemplateName from JC_ExpressPost p
+                left join JC_Express e on e.ExpressID=p.ExpressID where p.CompanyId=@p0 and (@p1=0 or p.ExpressID=@p1) order by p.ExpressPostID", CompanyId, LogisticsId);
+        }
+
+        /// <summary>速卖通的线上物流服务</summary>
+        public List<NetLibrary.OnlineTrade.logisticsService> GetOnlineLogisticsList()
+        {
+            return DbHelper.Query<NetLibrary.OnlineTrade.logisticsService>("select * from JC_OnlineLogistics order by logisticsServiceId");
         }
 
         /// <summary>系统的和公司自己的国家</summary>

@@ -174,6 +174,7 @@ namespace TradeModel
         public int? Id { get; set; }
         public int? ExpressID { get; set; }
         public string Name { get; set; }
+        public string PrintTemplateName { get; set; }
     }
 
     /// <summary>国家</summary>

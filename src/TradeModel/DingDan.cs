@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+
+namespace TradeModel
+{
+    /// <summary>订单(DT_OrderInfo)和它的收件人、物流(DT_OrderXXInfo)；State 1 正常，MateState 0 未匹配、1 已匹配、2 已锁定库存</summary>
+    [Serializable]
+    public class DT_Order
+    {
+        public int? OrderId { get; set; }
+        public int? CompanyId { get; set; }
+        public int? ShopId { get; set; }
+        public string ShopName { get; set; }
+        public int? PlatId { get; set; }
+        public string PlatOrderCode { get; set; }
+        public string OrderCode { get; set; }
+        public DateTime? OrderDate { get; set; }
+        public DateTime? InDate { get; set; }
+        public DateTime? PrintDate { get; set; }
+        public DateTime? PostDate { get; set; }
+        public DateTime? OrderOutDate { get; set; }
+        public decimal? TotalPrice { get; set; }
+        public string MoneyCode { get; set; }
+        public decimal? RMBPrice { get; set; }
+        public int? State { get; set; }
+        public int? MateState { get; set; }
+        public int? PrintState { get; set; }
+        public int? PostState { get; set; }
+        public int? MoneyState { get; set; }
+        public int? IsJoin { get; set; }
+        public int? IsSpare { get; set; }
+        public int? IsFba { get; set; }
+        public int? OrderLevel { get; set; }
+        public decimal? MatePrice { get; set; }
+        public decimal? MatePostPrice { get; set; }
+        public string RevName { get; set; }
+        public string RevPhone { get; set; }
+        public string RevMoblie { get; set; }
+        public string RevCountry { get; set; }
+        public string CountryName { get; set; }
+        public string CountryCode { get; set; }
+        public string RevProvince { get; set; }
+        public string RevCity { get; set; }
+        public string RevArea { get; set; }
+        public string RevAddr { get; set; }
+        public string RevPostCode { get; set; }
+        public int? Post { get; set; }
+        public string PostInfo { get; set; }
+        public string OnlinePostId { get; set; }
+        public string TrackCode { get; set; }
+        public int? TrackState { get; set; }
+        public decimal? TotalWeight { get; set; }
+        public decimal? PostFee { get; set; }
+        public int? SendAddr { get; set; }
+        public int? IsLeaveWord { get; set; }
+        public string ErrorInfo { get; set; }
+        public string PostError { get; set; }
+        /// <summary>物流服务的名称</summary>
+        public string LocalPost { get; set; }
+        public string PrintTemplateName { get; set; }
+        /// <summary>申请到的跟踪号和重量</summary>
+        public string TrackInfo { get; set; }
+        public List<DT_OrderGoods> GoodsList { get; set; }
+    }
+
+    /// <summary>订单的货物，带匹配到的货物编号和规格</summary>
+    [Serializable]
+    public class DT_OrderGoods
+    {
+        public int? Id { get; set; }
+        public int? OrderId { get; set; }
+        public int? DetailId { get; set; }
+        public int? GoodsNum { get; set; }
+        public string GoodsSKU { get; set; }
+        public string GoodsName { get; set; }
+        public int? LockNum { get; set; }
+        public string GoodsCode { get; set; }
+        public string SKU1 { get; set; }
+        public string TypeDesc { get; set; }
+    }
+
+    /// <summary>订单货物锁定的一批库存</summary>
+    [Serializable]
+    public class DT_OrderGoodsOutList
+    {
+        public int? Id { get; set; }
+        public int? OrderGoodsId { get; set; }
+        public int? OrderId { get; set; }
+        public int? InId { get; set; }
+        public int? LockNum { get; set; }
+        public decimal? Price { get; set; }
+        public decimal? PostPrice { get; set; }
+    }
+
+    /// <summary>可给订单锁定的一批库存：GoodsNum 是未锁定的数量，带仓库的类型和可用店铺、国家</summary>
+    [Serializable]
+    public class HW_GoodsLockInList
+    {
+        public int? InId { get; set; }
+        public int? StoreId { get; set; }
+        public int? StoreType { get; set; }
+        public string UseShop { get; set; }
+        public string UseCountry { get; set; }
+        public int? GoodsNum { get; set; }
+        public decimal? Price { get; set; }
+        public decimal? PostPrice { get; set; }
+    }
+
+    /// <summary>拆分发包的包裹</summary>
+    [Serializable]
+    public class DT_OrderSpare
+    {
+        public int? SpareId { get; set; }
+        public int? OrderId { get; set; }
+        public string OrderCode { get; set; }
+        public string TrackCode { get; set; }
+    }
+
+    /// <summary>订单申请到的跟踪号</summary>
+    [Serializable]
+    public class DT_TrackCodeApply
+    {
+        public int? Id { get; set; }
+        public int? OrderId { get; set; }
+        public string TrackCode { get; set; }
+        public int? Weight { get; set; }
+    }
+
+    /// <summary>订单配货排序的一项</summary>
+    [Serializable]
+    public class DT_LevelConfig
+    {
+        public int? Id { get; set; }
+        public int? CompanyId { get; set; }
+        public int? SortType { get; set; }
+        public int? SortNo { get; set; }
+    }
+}
