@@ -31,18 +31,18 @@ namespace TradeManage.Tests
         static int[] Ids(JToken list) => list["DataSource"].Select(o => (int)o["OrderId"]).ToArray();
 
         /// <summary>An order of company 1 with its receiver row; order and rev are SQL set-lists for DT_OrderInfo and DT_OrderXXInfo.</summary>
-        static int Order(string order = "State=1", string rev = "Post=0", string code = null)
+        internal static int Order(string order = "State=1", string rev = "Post=0", string code = null)
         {
             int id = Client.SqlInt("insert into DT_OrderInfo (CompanyId, PlatId, PlatOrderCode, OrderDate, InDate) values (1, 1, @p0, now(), now()) returning OrderId", code ?? Client.Unique("P"));
             Client.Sql("insert into DT_OrderXXInfo (OrderId) values (@p0); update DT_OrderInfo set " + order + " where OrderId=@p0; update DT_OrderXXInfo set " + rev + " where OrderId=@p0", id);
             return id;
         }
 
-        static void Line(int order, int detail, int num = 1, string sku = null, string name = "货") =>
+        internal static void Line(int order, int detail, int num = 1, string sku = null, string name = "货") =>
             Client.Sql("insert into DT_OrderGoods (OrderId, DetailId, GoodsNum, GoodsSKU, GoodsName) values (@p0, @p1, @p2, @p3, @p4)", order, detail == 0 ? (object)DBNull.Value : detail, num, sku ?? "", name);
 
         /// <summary>A goods item with one SKU (SKU1 = code + "-S"); returns (DetailId, code).</summary>
-        static (int detail, string code) Goods(int sort = 0)
+        internal static (int detail, string code) Goods(int sort = 0)
         {
             string code = Client.Unique("G");
             int goods = Client.SqlInt("insert into HW_GoodsInfo (CompanyId, GoodsCode, GoodsName, State, SortId) values (1, @p0, '货', 1, @p1) returning GoodsId", code, sort);
@@ -50,7 +50,7 @@ namespace TradeManage.Tests
         }
 
         /// <summary>A courier service of company 1 whose courier prints with template "tpl"; returns its id.</summary>
-        static int Post(string name)
+        internal static int Post(string name)
         {
             int express = Client.SqlInt("insert into JC_Express (Name, PrintTemplateName) values ('e', 'tpl') returning ExpressID");
             return Client.SqlInt("insert into JC_ExpressPost (CompanyId, ExpressID, Name) values (1, @p0, @p1) returning ExpressPostID", express, name);

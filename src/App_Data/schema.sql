@@ -191,8 +191,13 @@ create table DT_OrderInfo (
   OrderLevel int default 0,
   RMBPrice numeric(18,2),
   MatePrice numeric(18,4),
-  MatePostPrice numeric(18,4)
+  MatePostPrice numeric(18,4),
+  JoinOrderId int,
+  JoinOrderCode varchar(50),
+  SubState int default 0
 );
+-- 合并订单：合并出的订单 IsJoin=1，并进去的订单 State=0 且 JoinOrderId 是合并出的订单；
+-- 另一种合并(ForTM)不生成新订单，几个订单同一个 JoinOrderCode、IsJoin=1，SubState=1 的是发货的主订单
 
 -- 订单的收件人和物流(每单一行)；Post 是物流服务 JC_ExpressPost.ExpressPostID(0 未选)，PostInfo 是买家选的物流，
 -- OnlinePostId 是速卖通线上物流服务，SendAddr>0 有返回地址，IsLeaveWord=1 有买家留言，ErrorInfo 地址问题，PostError 物流异常
@@ -231,8 +236,10 @@ create table DT_OrderGoods (
   GoodsNum int,
   GoodsSKU varchar(100),
   GoodsName varchar(300),
-  LockNum int default 0
+  LockNum int default 0,
+  OutNum int default 0
 );
+-- OutNum：称重发货时出库的数(出库后锁定的批仍记在 DT_OrderGoodsOutList，退回未发货时放回)
 
 -- 订单货物锁定的库存：取自哪一批(InId)多少件
 create table DT_OrderGoodsOutList (
@@ -250,7 +257,18 @@ create table DT_OrderSpare (
   SpareId serial primary key,
   OrderId int,
   OrderCode varchar(100),
-  TrackCode varchar(100)
+  TrackCode varchar(100),
+  Weight numeric(18,2),
+  PostFee numeric(18,2),
+  PostState int default 0
+);
+
+-- 拆分的包裹里的订单货物和件数
+create table DT_OrderSpareDetail (
+  Id serial primary key,
+  SpareId int,
+  OrderGoodsId int,
+  GoodsNum int
 );
 
 -- 订单申请到的跟踪号(重量克)
@@ -319,8 +337,10 @@ create table JC_ExpressPost (
   AddrId int,
   UserCode varchar(100),
   CheckCode varchar(100),
-  OffNum numeric(18,4)
+  OffNum numeric(18,4),
+  LimitWeight int
 );
+-- LimitWeight：物流服务的重量限制(克)，称重超过 2000 克时用
 
 -- 国家；CompanyId 0 是系统的
 create table JC_Country (
@@ -329,8 +349,10 @@ create table JC_Country (
   Code varchar(10),
   Name varchar(100),
   EnglishName varchar(100),
-  IsFba int default 0
+  IsFba int default 0,
+  IsFP int default 0
 );
+-- IsFP=1：发往这个国家要发票，扫描发货时提示
 
 create table LY_Templete (
   Id serial primary key,
@@ -408,7 +430,7 @@ create table JC_Express (
   PrintTemplateName varchar(100),
   PrintTemplateName2 varchar(100),
   Remark varchar(200),
-  DefaultAddr varchar(200)
+  DefaultAddr int
 );
 
 -- 快递平台类型
@@ -447,9 +469,32 @@ create table JC_PostFeeDetail (
   Id serial primary key,
   PostFeeId int,
   SWeight numeric(18,3),
-  EWeight numeric(18,3),
+  EWeight int,
   Fee numeric(18,2),
-  AddFee numeric(18,2)
+  AddFee numeric(18,2),
+  Country varchar(500),
+  Groups varchar(50),
+  Groups2 varchar(50),
+  FeeType int default 0,
+  WeightType int default 0,
+  FeePrice numeric(18,4),
+  FeeRate numeric(18,4),
+  MoneyCode varchar(10)
+);
+-- 邮资(克)：Country 是适用国家代码的逗号列表(空为所有国家)，Groups/Groups2 是国家在这个物流的分区；
+-- FeeType 1 按重量段：取 EWeight 不小于重量的第一段(没有时取 EWeight 为 0 的)，FeePrice 基础费 + 重量 * FeeRate，MoneyCode 的汇率换成人民币；
+-- 否则逐段累加：WeightType 1 的段是首重 FeePrice，其余段按剩下的重量 * FeePrice
+
+-- EUB、俄邮宝按收件邮编分区：邮编长度 PostCodeLen，取前 FirstLen 位(0 为整个)，等于 GDNum 或在 SNum 到 ENum 之间时分区是 DYNum
+create table JC_PostCodeRule (
+  Id serial primary key,
+  CountryCode varchar(10),
+  PostCodeLen int,
+  FirstLen int,
+  GDNum varchar(20),
+  SNum int,
+  ENum int,
+  DYNum varchar(20)
 );
 
 -- 货币和汇率

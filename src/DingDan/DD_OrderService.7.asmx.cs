@@ -11,11 +11,7 @@ namespace TradeManage.DingDan
     /// <summary>
     /// DD_OrderService 的摘要说明
     /// </summary>
-    [WebService(Namespace = "http://tempuri.org/")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [System.ComponentModel.ToolboxItem(false)]
-     [System.Web.Script.Services.ScriptService]
-    public class DD_OrderService : System.Web.Services.WebService
+    public partial class DD_OrderService : System.Web.Services.WebService
     {
         [WebMethod(EnableSession = true)]
         public List<OrderPrcel> GetOrderPrint(List<DT_OrderPrint> list)

@@ -89,11 +89,13 @@ namespace TradeData
                 where, GoodsCode, GoodsName, IsSku, CompanyId).Tables[0];
         }
 
+        const string OrderGoodsSql = @"select g.*, i.GoodsCode, d.SKU1, d.TypeDesc from DT_OrderGoods g left join HW_GoodsDetail d on d.DetailId=g.DetailId
+                left join HW_GoodsInfo i on i.GoodsId=d.GoodsId where g.OrderId=any(@p0) order by g.OrderId, g.Id";
+
         /// <summary>订单(逗号列表)的货物，带匹配到的货物编号和规格</summary>
         public List<DT_OrderGoods> GetOrderGoodsList(string OrderIds)
         {
-            return DbHelper.Query<DT_OrderGoods>(@"select g.*, i.GoodsCode, d.SKU1, d.TypeDesc from DT_OrderGoods g left join HW_GoodsDetail d on d.DetailId=g.DetailId
-                left join HW_GoodsInfo i on i.GoodsId=d.GoodsId where g.OrderId=any(@p0) order by g.OrderId, g.Id", Ids(OrderIds));
+            return DbHelper.Query<DT_OrderGoods>(OrderGoodsSql, Ids(OrderIds));
         }
 
         /// <summary>订单(逗号列表)申请到的跟踪号</summary>
@@ -109,7 +111,7 @@ namespace TradeData
 
         public List<DT_OrderSpare> GetOrderSpareList(int OrderId)
         {
-            return DbHelper.Query<DT_OrderSpare>("select * from DT_OrderSpare where OrderId=@p0 order by SpareId", OrderId);
+            return DbHelper.Query<DT_OrderSpare>("select *, SpareId as Id from DT_OrderSpare where OrderId=@p0 order by SpareId", OrderId);
         }
 
         /// <summary>公司的配货排序项，按 SortNo；没有时为 null(调用的用它默认的排序)</summary>

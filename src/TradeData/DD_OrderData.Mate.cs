@@ -30,7 +30,7 @@ namespace TradeData
 
         public List<DT_OrderGoods> GetLockOrderGoods(int CompanyId, int IsError)
         {
-            return DbHelper.Query<DT_OrderGoods>("select g.Id, g.OrderId, g.DetailId, g.GoodsNum from DT_OrderGoods g join DT_OrderInfo o on o.OrderId=g.OrderId where o.OrderId in (select a.OrderId" + LockOrders + ") order by g.Id", CompanyId, IsError);
+            return DbHelper.Query<DT_OrderGoods>("select g.Id, g.OrderId, g.DetailId, g.GoodsNum, g.LockNum, g.OutNum from DT_OrderGoods g join DT_OrderInfo o on o.OrderId=g.OrderId where o.OrderId in (select a.OrderId" + LockOrders + ") order by g.Id", CompanyId, IsError);
         }
 
         /// <summary>规格还没锁定完的各批库存(GoodsNum 是未锁定的数)，按仓库、先入的在前</summary>
@@ -51,8 +51,8 @@ namespace TradeData
             }
             foreach (DT_OrderGoods item in GoodsList)
             {
-                DbHelper.Execute(@"update DT_OrderGoods set LockNum=GoodsNum where Id=@p0;
-                    update HW_GoodsDetail d set GoodsLockNum=coalesce(d.GoodsLockNum,0)+g.GoodsNum from DT_OrderGoods g where g.Id=@p0 and d.DetailId=g.DetailId", item.Id);
+                DbHelper.Execute(@"update HW_GoodsDetail d set GoodsLockNum=coalesce(d.GoodsLockNum,0)+g.GoodsNum-coalesce(g.LockNum,0) from DT_OrderGoods g where g.Id=@p0 and d.DetailId=g.DetailId;
+                    update DT_OrderGoods set LockNum=GoodsNum where Id=@p0", item.Id);
             }
             DbHelper.Execute("update DT_OrderInfo set MateState=2, MatePrice=@p1, MatePostPrice=@p2 where OrderId=@p0", OrderId, MatePrice, MatePostPrice);
         }

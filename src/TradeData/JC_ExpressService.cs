@@ -37,6 +37,34 @@ namespace TradeData
         {
             return DbHelper.Query<JC_Express>("select * from JC_Express where (@p0=0 or LogisticsId=@p0) order by ExpressID", LogisticsId);
         }
+
+        /// <summary>物流服务 @p0(公司 @p1，0 不限)：ExpressID 是它的 ExpressPostID，名称是它的，打印模板是物流商的，寄件地址是它的 AddrId</summary>
+        internal const string ServiceExpress = @"select p.ExpressPostID as ExpressID, e.LogisticsId, p.Name, e.PrintTemplateName, e.PrintTemplateName2, e.Remark, p.AddrId as DefaultAddr
+            from JC_ExpressPost p left join JC_Express e on e.ExpressID=p.ExpressID where p.ExpressPostID=@p0 and (@p1=0 or p.CompanyId=@p1)";
+
+        public JC_Express GetExpressModel(int PostId)
+        {
+            return DbHelper.First<JC_Express>(ServiceExpress, PostId, 0);
+        }
+
+        /// <summary>公司的物流服务，DefaultAddr 是它的寄件地址</summary>
+        public JC_ExpressPost GetExpressModel(int CompanyId, int PostId)
+        {
+            return DbHelper.First<JC_ExpressPost>("select *, AddrId as DefaultAddr from JC_ExpressPost where ExpressPostID=@p1 and CompanyId=@p0", CompanyId, PostId);
+        }
+
+        /// <summary>物流服务的重量限制(克)，没设时 0</summary>
+        public static int GetExpressWeight(int PostId)
+        {
+            return System.Convert.ToInt32(DbHelper.Scalar("select coalesce(max(LimitWeight),0) from JC_ExpressPost where ExpressPostID=@p0", PostId));
+        }
+
+        /// <summary>取一个公司为这个物流服务导入的、还没用的快递单号，记为已用；没有时空</summary>
+        public string GetInnerExpressCode(int CompanyId, int PostId)
+        {
+            return System.Convert.ToString(DbHelper.Scalar(@"update JC_ExpressCode set IsUse=1 where Id=(select Id from JC_ExpressCode where CompanyId=@p0 and ExpressID=@p1 and IsUse=0 order by Id limit 1 for update skip locked)
+                returning PostCode", CompanyId, PostId));
+        }
     }
 
     /// <summary>导入的快递单号</summary>

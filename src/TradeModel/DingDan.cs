@@ -74,6 +74,8 @@ namespace TradeModel
         public string GoodsSKU { get; set; }
         public string GoodsName { get; set; }
         public int? LockNum { get; set; }
+        /// <summary>已出库的数</summary>
+        public int? OutNum { get; set; }
         public string GoodsCode { get; set; }
         public string SKU1 { get; set; }
         public string TypeDesc { get; set; }
@@ -111,6 +113,8 @@ namespace TradeModel
     public class DT_OrderSpare
     {
         public int? SpareId { get; set; }
+        /// <summary>同 SpareId</summary>
+        public int? Id { get; set; }
         public int? OrderId { get; set; }
         public string OrderCode { get; set; }
         public string TrackCode { get; set; }
@@ -134,5 +138,123 @@ namespace TradeModel
         public int? CompanyId { get; set; }
         public int? SortType { get; set; }
         public int? SortNo { get; set; }
+    }
+
+    /// <summary>一个订单的详情(订单、收件人、店铺)；Id 是拆分的包裹(扫描、打印包裹时)，不拆分时同 OrderId</summary>
+    [Serializable]
+    public class DT_OrderModel : DT_Order
+    {
+        public int? Id { get; set; }
+        /// <summary>实际物流服务的名称</summary>
+        public string FactPostInfo { get; set; }
+        /// <summary>1 时修改的是订单的复制</summary>
+        public int? IfCF { get; set; }
+        /// <summary>1 取消库存分配，0 重新匹配</summary>
+        public int? NoBuy { get; set; }
+        /// <summary>公司称重允许的误差(%)</summary>
+        public int? WeightRate { get; set; }
+    }
+
+    /// <summary>订单的货物行，修改订单时用</summary>
+    [Serializable]
+    public class DT_OrderMateGoods : DT_OrderGoods
+    {
+    }
+
+    /// <summary>合并订单用的订单：货物名称和件数是它各货物的</summary>
+    [Serializable]
+    public class DT_HBOrder
+    {
+        public int? OrderId { get; set; }
+        public string PlatOrderCode { get; set; }
+        public DateTime? OrderDate { get; set; }
+        public int? OrderLevel { get; set; }
+        public decimal? TotalPrice { get; set; }
+        public string GoodsName { get; set; }
+        public int? GoodsNum { get; set; }
+        public string ShopName { get; set; }
+        public string RevName { get; set; }
+        public string RevAddr { get; set; }
+        public int? JoinOrderId { get; set; }
+        public string JoinOrderCode { get; set; }
+        public int? SubState { get; set; }
+    }
+
+    /// <summary>一段时间的订单：单数、货物件数、人民币金额</summary>
+    [Serializable]
+    public class DT_HisGoods
+    {
+        public int? OrderNum { get; set; }
+        public int? GoodsNum { get; set; }
+        public decimal? RMBPrice { get; set; }
+    }
+
+    /// <summary>要打印的订单和选的物流服务</summary>
+    [Serializable]
+    public class DT_OrderPrint
+    {
+        public int? OrderId { get; set; }
+        public int? ExpressID { get; set; }
+    }
+
+    /// <summary>打印、称重用的货物：件数、重量(克)、锁定的库存所在库位；SpareId 是拆分的包裹</summary>
+    [Serializable]
+    public class DT_OrderPrintGoods
+    {
+        public int? SpareId { get; set; }
+        public string GoodsCode { get; set; }
+        public string GoodsName { get; set; }
+        public string SKU1 { get; set; }
+        public string TypeDesc { get; set; }
+        public int? GoodsNum { get; set; }
+        public decimal? Weight { get; set; }
+        public string PostionDesc { get; set; }
+    }
+
+    /// <summary>按件锁定时的一件库存(取自 InId 那批)</summary>
+    [Serializable]
+    public class HW_GoodsInDetail
+    {
+        public int? InId { get; set; }
+        public int? OrderGoodsId { get; set; }
+        public decimal? Price { get; set; }
+        public decimal? PostPrice { get; set; }
+    }
+
+    /// <summary>按 SKU 找到的规格和它的货物、库存</summary>
+    [Serializable]
+    public class HW_GoodsSKUModel
+    {
+        public int? DetailId { get; set; }
+        public int? GoodsId { get; set; }
+        public string GoodsCode { get; set; }
+        public string GoodsName { get; set; }
+        public string SKU1 { get; set; }
+        public string TypeDesc { get; set; }
+        public decimal? Weight { get; set; }
+        public int? GoodsNum { get; set; }
+        public string FirstImgUrl { get; set; }
+    }
+
+    /// <summary>国家代码和名称</summary>
+    [Serializable]
+    public class DT_Country
+    {
+        public string Code { get; set; }
+        public string CountryName { get; set; }
+    }
+
+    /// <summary>邮编分区规则(见 schema.sql)</summary>
+    [Serializable]
+    public class JC_PostCodeRule
+    {
+        public int? Id { get; set; }
+        public string CountryCode { get; set; }
+        public int? PostCodeLen { get; set; }
+        public int? FirstLen { get; set; }
+        public string GDNum { get; set; }
+        public int? SNum { get; set; }
+        public int? ENum { get; set; }
+        public string DYNum { get; set; }
     }
 }

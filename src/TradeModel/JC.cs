@@ -149,6 +149,8 @@ namespace TradeModel
         public string RefreshToken { get; set; }
         public DateTime? AccessTokenUpdateTime { get; set; }
         public DateTime? RefreshTokenSaveTime { get; set; }
+        /// <summary>配货排序用的店铺等级</summary>
+        public int? LevelGrade { get; set; }
         public bool IsCheck { get; set; }
     }
 

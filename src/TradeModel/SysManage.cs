@@ -77,6 +77,8 @@ namespace TradeModel
         public string UserCode { get; set; }
         public string CheckCode { get; set; }
         public decimal? OffNum { get; set; }
+        /// <summary>寄件地址(AddrId)</summary>
+        public int? DefaultAddr { get; set; }
     }
 
     /// <summary>物流商和它的打印模板</summary>
@@ -89,7 +91,8 @@ namespace TradeModel
         public string PrintTemplateName { get; set; }
         public string PrintTemplateName2 { get; set; }
         public string Remark { get; set; }
-        public string DefaultAddr { get; set; }
+        /// <summary>寄件地址 JC_PostAddress.Id</summary>
+        public int? DefaultAddr { get; set; }
     }
 
     /// <summary>快递平台类型</summary>
@@ -140,9 +143,17 @@ namespace TradeModel
         public int? Id { get; set; }
         public int? PostFeeId { get; set; }
         public decimal? SWeight { get; set; }
-        public decimal? EWeight { get; set; }
+        public int? EWeight { get; set; }
         public decimal? Fee { get; set; }
         public decimal? AddFee { get; set; }
+        public string Country { get; set; }
+        public string Groups { get; set; }
+        public string Groups2 { get; set; }
+        public int? FeeType { get; set; }
+        public int? WeightType { get; set; }
+        public decimal? FeePrice { get; set; }
+        public decimal? FeeRate { get; set; }
+        public string MoneyCode { get; set; }
     }
 
     /// <summary>货币和汇率</summary>
@@ -154,6 +165,8 @@ namespace TradeModel
         public string MoneyCode { get; set; }
         public string MoneyName { get; set; }
         public decimal? MoneyRate { get; set; }
+        /// <summary>同 MoneyRate</summary>
+        public decimal? MRate { get; set; }
     }
 
     /// <summary>通知收件人</summary>
@@ -271,6 +284,9 @@ namespace TradeModel
     public class OrderPrcel
     {
         public int ExpressID { get; set; }
+        /// <summary>打印模板的种类(EUB 1 …)</summary>
+        public int ExpressType { get; set; }
+        public string ShopName { get; set; }
         public string ExpressService { get; set; }
         public List<string> ListPrintTemplate { get; set; } = new List<string>();
         public string AreaSerial { get; set; }
@@ -307,6 +323,9 @@ namespace TradeModel
     [Serializable]
     public class OrderPrcelDetail
     {
+        public string GoodsCode { get; set; }
+        public string TypeDesc { get; set; }
+        public string PostionDesc { get; set; }
         public string GoodsNum { get; set; }
         public string GoodsPrice { get; set; }
         public string GoodsWeight { get; set; }
