@@ -194,8 +194,16 @@ create table DT_OrderInfo (
   MatePostPrice numeric(18,4),
   JoinOrderId int,
   JoinOrderCode varchar(50),
-  SubState int default 0
+  SubState int default 0,
+  OrderState int,
+  PayState int,
+  PayDate timestamp,
+  CustomID varchar(200),
+  CancelUserId int,
+  CancelDate timestamp
 );
+-- State：1 正常，2 发货完成(PostState 1)，3 已取消，-1 已删除；PostState：0 未发货，1 已称重装箱，2 已声明发货，3 待发货；
+-- OrderState 是平台上的状态(1 已付款待发货，2 待收货，3 完成或退款)，CustomID 买家；CancelUserId、CancelDate 是取消、删除、恢复它的人和时间
 -- 合并订单：合并出的订单 IsJoin=1，并进去的订单 State=0 且 JoinOrderId 是合并出的订单；
 -- 另一种合并(ForTM)不生成新订单，几个订单同一个 JoinOrderCode、IsJoin=1，SubState=1 的是发货的主订单
 
@@ -225,8 +233,12 @@ create table DT_OrderXXInfo (
   SendAddr int default 0,
   IsLeaveWord int default 0,
   ErrorInfo varchar(500),
-  PostError varchar(500)
+  PostError varchar(500),
+  RevMail varchar(100),
+  AddrId int,
+  LeaveWord varchar(1000)
 );
+-- AddrId：订单的寄件地址 JC_PostAddress.Id(空时用物流服务的)；LeaveWord：导入时的买家留言
 
 -- 订单的货物；GoodsSKU、GoodsName 是平台上的，DetailId 是匹配到的规格(匹配前空)，LockNum 已锁定的库存数
 create table DT_OrderGoods (
@@ -237,7 +249,8 @@ create table DT_OrderGoods (
   GoodsSKU varchar(100),
   GoodsName varchar(300),
   LockNum int default 0,
-  OutNum int default 0
+  OutNum int default 0,
+  GoodsPrice numeric(18,2)
 );
 -- OutNum：称重发货时出库的数(出库后锁定的批仍记在 DT_OrderGoodsOutList，退回未发货时放回)
 
@@ -248,6 +261,7 @@ create table DT_OrderGoodsOutList (
   OrderId int,
   InId int,
   LockNum int,
+  OutNum int,
   Price numeric(18,2),
   PostPrice numeric(18,2)
 );
@@ -338,8 +352,15 @@ create table JC_ExpressPost (
   UserCode varchar(100),
   CheckCode varchar(100),
   OffNum numeric(18,4),
-  LimitWeight int
+  LimitWeight int,
+  PostType int default 0,
+  operationtype int,
+  clcttype int,
+  customercode varchar(100),
+  vipcode varchar(100),
+  transpotid varchar(50)
 );
+-- PostType：物流接口，1 E邮宝，2 比利时邮政，3 顺丰(有 CheckCode 时向它取跟踪号)，4 电子面单(不取)
 -- LimitWeight：物流服务的重量限制(克)，称重超过 2000 克时用
 
 -- 国家；CompanyId 0 是系统的
@@ -429,6 +450,7 @@ create table JC_Express (
   Name varchar(100),
   PrintTemplateName varchar(100),
   PrintTemplateName2 varchar(100),
+  EName varchar(100),
   Remark varchar(200),
   DefaultAddr int
 );

@@ -16,11 +16,7 @@ namespace TradeManage.DingDan
     /// <summary>
     /// DD_OrderService 的摘要说明
     /// </summary>
-    [WebService(Namespace = "http://tempuri.org/")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [System.ComponentModel.ToolboxItem(false)]
-    [System.Web.Script.Services.ScriptService]
-    public class DD_OrderService : System.Web.Services.WebService
+    public partial class DD_OrderService : System.Web.Services.WebService
     {
         private static string GetImportPath(string fileName)
         {
@@ -237,7 +233,7 @@ namespace TradeManage.DingDan
 
                     if (OrderCode != ""||loop>=dt.Rows.Count-1)
                     {
-                        if (loop == dt.Rows.Count - 1)
+                        if (loop == dt.Rows.Count - 1 && OrderCode == "")
                         {
                             dal.ExcelOrderAdd(info);
                             importNum++;
@@ -335,6 +331,7 @@ namespace TradeManage.DingDan
 
                         info.CompanyId = CompanyId;
                         info.InUserId = UserId;
+                        if (loop == dt.Rows.Count - 1) { dal.ExcelOrderAdd(info); importNum++; }
                     }
                 }
                 if (strMessage == "")

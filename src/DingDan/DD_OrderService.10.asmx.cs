@@ -19,11 +19,7 @@ namespace TradeManage.DingDan
     /// <summary>
     /// DD_OrderService 的摘要说明
     /// </summary>
-    [WebService(Namespace = "http://tempuri.org/")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [System.ComponentModel.ToolboxItem(false)]
-    [System.Web.Script.Services.ScriptService]
-    public class DD_OrderService : System.Web.Services.WebService
+    public partial class DD_OrderService : System.Web.Services.WebService
     {
         /// <summary>
         /// 获取订单物流跟踪码
@@ -650,7 +646,7 @@ namespace TradeManage.DingDan
 
             //获取等级对应的货币符号.
             //等级费用设置
-            string sign = MateData.GetLevelConfig(CompanyId, 0);
+            var sign = MateData.GetLevelConfig(CompanyId, 0);
 
             string orderby = "orderid desc";
             Json.DataSource = MateData.GetListDT_OrderInfoMate("", "", 0, refCollection, PageIndex, PageSize, orderby, ref RowCount);

@@ -20,10 +20,6 @@ namespace TradeManage.DingDan
     /// <summary>
     /// OrderService 的摘要说明
     /// </summary>
-    [WebService(Namespace = "http://tempuri.org/")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [System.ComponentModel.ToolboxItem(false)]
-     [System.Web.Script.Services.ScriptService]
     public partial class DD_OrderService : System.Web.Services.WebService
     {
 

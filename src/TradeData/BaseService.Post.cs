@@ -68,6 +68,18 @@ namespace TradeData
         }
 
         /// <summary>公司的物流服务发得到这个国家时大于 0：它没有邮资表，或邮资表有这个国家</summary>
+        /// <summary>订单选的速卖通线上物流服务(声明发货用它的名称)</summary>
+        public string GetOnlineServiceName(int OrderId)
+        {
+            return System.Convert.ToString(DbHelper.Scalar("select OnlinePostId from DT_OrderXXInfo where OrderId=@p0", OrderId));
+        }
+
+        /// <summary>存平台的物流服务为物流商，EName(服务名)已有的不再加</summary>
+        public void SaveExpress(JC_Express model)
+        {
+            DbHelper.Execute("insert into JC_Express (Name, EName, Remark) select @p0, @p1, @p2 where not exists (select 1 from JC_Express where EName=@p1)", model.Name, model.EName, model.Remark);
+        }
+
         public int IsExpress(int CompanyId, int PostId, string RevCountry, string CountryCode)
         {
             return System.Convert.ToInt32(DbHelper.Scalar(@"select count(*) from JC_ExpressPost x where x.ExpressPostID=@p1 and x.CompanyId=@p0

@@ -129,5 +129,11 @@ namespace TradeData
         {
             return data.GetListDT_OrderSendInfo(CompanyId, GoodsCode, GoodsName, IsSku, where, PageIndex, PageSize, Sort, out RowCount);
         }
+
+        /// <summary>DD_OrderService.10 以 ref 取</summary>
+        public static List<DT_Order> GetListDT_OrderInfoMate(this DD_OrderData data, string GoodsCode, string GoodsName, int IsSku, RefParameterCollection where, int PageIndex, int PageSize, string Sort, ref int RowCount)
+        {
+            return data.GetListDT_OrderInfoMate(GoodsCode, GoodsName, IsSku, where, PageIndex, PageSize, Sort, out RowCount);
+        }
     }
 }

@@ -13,6 +13,12 @@ namespace TradeData
             return DbHelper.First<JC_Shop>("select * from JC_Shop where ShopId=@p0", ShopId);
         }
 
+        /// <summary>这个平台的店铺(所有公司的)</summary>
+        public static List<JC_Shop> GetListShop(int PlatType)
+        {
+            return DbHelper.Query<JC_Shop>("select * from JC_Shop where PlatType=@p0 order by ShopId", PlatType);
+        }
+
         public static int Save(JC_Shop model)
         {
             return DbHelper.Save(model, "JC_Shop", "ShopId");

@@ -44,6 +44,7 @@ namespace TradeModel
         public string RevArea { get; set; }
         public string RevAddr { get; set; }
         public string RevPostCode { get; set; }
+        public string RevMail { get; set; }
         public int? Post { get; set; }
         public string PostInfo { get; set; }
         public string OnlinePostId { get; set; }
@@ -79,6 +80,13 @@ namespace TradeModel
         public string GoodsCode { get; set; }
         public string SKU1 { get; set; }
         public string TypeDesc { get; set; }
+        /// <summary>单价，币种是订单的(MoneyCode)</summary>
+        public decimal? GoodsPrice { get; set; }
+        public string MoneyCode { get; set; }
+        /// <summary>规格的重量(克)、体积(立方厘米)，给物流用</summary>
+        public decimal? Weight { get; set; }
+        public int? Solid { get; set; }
+        public string GoodsEnglisgName { get; set; }
     }
 
     /// <summary>订单货物锁定的一批库存</summary>
@@ -90,6 +98,8 @@ namespace TradeModel
         public int? OrderId { get; set; }
         public int? InId { get; set; }
         public int? LockNum { get; set; }
+        /// <summary>手工出库时出库的数</summary>
+        public int? OutNum { get; set; }
         public decimal? Price { get; set; }
         public decimal? PostPrice { get; set; }
     }
@@ -118,6 +128,104 @@ namespace TradeModel
         public int? OrderId { get; set; }
         public string OrderCode { get; set; }
         public string TrackCode { get; set; }
+        /// <summary>包裹的物流服务；第一个包裹的记在订单上</summary>
+        public int? Post { get; set; }
+        /// <summary>页面上包裹的序号，连起它的货物(DT_OrderSpareDetail.BGIndex)</summary>
+        public int? BGIndex { get; set; }
+    }
+
+    /// <summary>拆分的包裹里的一个订单货物和件数</summary>
+    [Serializable]
+    public class DT_OrderSpareDetail
+    {
+        public int? Id { get; set; }
+        public int? SpareId { get; set; }
+        public int? OrderGoodsId { get; set; }
+        public int? GoodsNum { get; set; }
+        public int? BGIndex { get; set; }
+    }
+
+    /// <summary>取跟踪号的结果：Error 空时 TrackCode 是取到的(拆分的包裹以逗号分开)</summary>
+    [Serializable]
+    public class DT_TrackCode
+    {
+        public string Error { get; set; }
+        public string TrackCode { get; set; }
+    }
+
+    /// <summary>要向平台声明发货的订单</summary>
+    [Serializable]
+    public class DT_TrackBack
+    {
+        public int? OrderId { get; set; }
+        public int? ShopId { get; set; }
+        public string PlatOrderCode { get; set; }
+        public string TrackCode { get; set; }
+        public int? Post { get; set; }
+        public int? IsJoin { get; set; }
+    }
+
+    /// <summary>订单货物匹配到的规格锁定的一批库存</summary>
+    [Serializable]
+    public class DT_MateGoodsDetail
+    {
+        public int? InId { get; set; }
+        public string GoodsCode { get; set; }
+        public string GoodsName { get; set; }
+        public string SKU1 { get; set; }
+        public string TypeDesc { get; set; }
+        public string PostionCode { get; set; }
+        public int? LockNum { get; set; }
+        public decimal? Price { get; set; }
+    }
+
+    /// <summary>新订单(手工录入、Excel 导入)：订单和收件人；OrderState 是平台的状态(1 已付款待发货，2 待收货，3 完成或退款)</summary>
+    [Serializable]
+    public class DT_SaveOrderInfo : DT_Order
+    {
+        public int? InUserId { get; set; }
+        public int? OrderState { get; set; }
+        public int? PayState { get; set; }
+        public DateTime? PayDate { get; set; }
+        /// <summary>买家(旺旺号、支付宝账号)</summary>
+        public string CustomID { get; set; }
+        /// <summary>买家留言</summary>
+        public string LeaveWord { get; set; }
+    }
+
+    /// <summary>Excel 导入的订单：OrderCode 是平台的订单号</summary>
+    [Serializable]
+    public class DT_ExcelOrderInfo : DT_SaveOrderInfo
+    {
+        public new List<DT_OrderExcelGoods> GoodsList { get; set; }
+    }
+
+    /// <summary>Excel 导入的订单货物：SKU 是平台上的</summary>
+    [Serializable]
+    public class DT_OrderExcelGoods : DT_OrderGoods
+    {
+        public int? CompanyId { get; set; }
+        public string SKU { get { return GoodsSKU; } set { GoodsSKU = value; } }
+    }
+
+    /// <summary>手工出库的订单货物：NowNum 是这次出库的数(默认还没出库的)</summary>
+    [Serializable]
+    public class DT_OrderOutGoods : DT_OrderGoods
+    {
+        public int? NowNum { get; set; }
+    }
+
+    /// <summary>订单的发货状态 DT_OrderInfo.PostState</summary>
+    public enum SendState
+    {
+        /// <summary>未发货</summary>
+        NoPost = 0,
+        /// <summary>已称重、已装箱(发货完成时 State 为 2)</summary>
+        Post = 1,
+        /// <summary>已声明发货</summary>
+        Sent = 2,
+        /// <summary>待发货</summary>
+        ToSend = 3
     }
 
     /// <summary>订单申请到的跟踪号</summary>

@@ -79,6 +79,16 @@ namespace TradeModel
         public decimal? OffNum { get; set; }
         /// <summary>寄件地址(AddrId)</summary>
         public int? DefaultAddr { get; set; }
+        /// <summary>物流接口(见 GoodsFlowComtype)：1 E邮宝，2 比利时邮政，3 顺丰，4 电子面单；CheckCode 是它的密钥</summary>
+        public int? PostType { get; set; }
+        /// <summary>业务类型(E邮宝 0 普通、9 保价；顺丰是快件产品类别)</summary>
+        public int? operationtype { get; set; }
+        /// <summary>E邮宝运单：0 纸质，1 电子</summary>
+        public int? clcttype { get; set; }
+        public string customercode { get; set; }
+        public string vipcode { get; set; }
+        /// <summary>顺丰的快件产品类别(没有 operationtype 时)</summary>
+        public string transpotid { get; set; }
     }
 
     /// <summary>物流商和它的打印模板</summary>
@@ -90,6 +100,8 @@ namespace TradeModel
         public string Name { get; set; }
         public string PrintTemplateName { get; set; }
         public string PrintTemplateName2 { get; set; }
+        /// <summary>平台的物流服务名(serviceName)</summary>
+        public string EName { get; set; }
         public string Remark { get; set; }
         /// <summary>寄件地址 JC_PostAddress.Id</summary>
         public int? DefaultAddr { get; set; }

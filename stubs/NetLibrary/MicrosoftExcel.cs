@@ -77,11 +77,33 @@ namespace NetLibrary
             return dt;
         }
 
+        /// <summary>The same for Taobao's order exports.</summary>
+        public DataTable GetdataFromCVS(string FilePath)
+        {
+            return GetdataFromCVS2(FilePath);
+        }
+
         /// <summary>Writes the columns of dt as an .xls file under ExcelFiles/ of the web site; returns its path from the site's root.</summary>
         public string Export(DataTable dt, TableColumnCollection cols)
         {
             HSSFWorkbook book = new HSSFWorkbook();
-            ISheet sheet = book.CreateSheet("Sheet1");
+            Sheet(book, "Sheet1", dt, cols);
+            return Save(book);
+        }
+
+        /// <summary>The same with two sheets: dt's columns and then detail's (orders and their goods).</summary>
+        public string ExportTwo(DataTable dt, DataTable detail, TableColumnCollection cols, TableColumnCollection detailCols)
+        {
+            HSSFWorkbook book = new HSSFWorkbook();
+            Sheet(book, "Sheet1", dt, cols);
+            Sheet(book, "Sheet2", detail, detailCols);
+            return Save(book);
+        }
+
+        /// <summary>A sheet of the columns' titles and values; a value with a Format (a date) is written in it.</summary>
+        static void Sheet(HSSFWorkbook book, string name, DataTable dt, TableColumnCollection cols)
+        {
+            ISheet sheet = book.CreateSheet(name);
             IRow head = sheet.CreateRow(0);
             for (int c = 0; c < cols.Count; c++)
             {
@@ -93,9 +115,14 @@ namespace NetLibrary
                 for (int c = 0; c < cols.Count; c++)
                 {
                     object value = dt.Columns.Contains(cols[c].ColumnName) ? dt.Rows[r][cols[c].ColumnName] : null;
-                    row.CreateCell(c).SetCellValue(value == null || value == DBNull.Value ? "" : Convert.ToString(value));
+                    row.CreateCell(c).SetCellValue(value == null || value == DBNull.Value ? "" : !string.IsNullOrEmpty(cols[c].Format) && value is IFormattable f
+                        ? f.ToString(cols[c].Format, null) : Convert.ToString(value));
                 }
             }
+        }
+
+        static string Save(HSSFWorkbook book)
+        {
             string url = "ExcelFiles/" + Guid.NewGuid().ToString("N") + ".xls";
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, url);
             Directory.CreateDirectory(Path.GetDirectoryName(path));

@@ -1,6 +1,7 @@
 // Stand-in for the maker's NetLibrary.OnlineTrade.AlibabaApi: the marketplace's servers can't be
 // reached here, so it answers from its inputs, without network I/O (see README).
 using System;
+using System.Collections.Generic;
 
 namespace NetLibrary.OnlineTrade
 {
@@ -50,5 +51,30 @@ namespace NetLibrary.OnlineTrade
         {
             return "https://auth.example/authorize?client_id=" + Appkey + "&site=china&redirect_uri=urn:ietf:wg:oauth:2.0:oob";
         }
+
+        /// <summary>The marketplace's logistics services; here those the program names (CPAM, EMS_ZX_ZX_US, SF).</summary>
+        public List<Alibaba_Express> GetListExpress(ref string rtnErr)
+        {
+            return new List<Alibaba_Express>
+            {
+                new Alibaba_Express { displayName = "China Post Registered Air Mail", serviceName = "CPAM", logisticsCompany = "CPAM" },
+                new Alibaba_Express { displayName = "ePacket", serviceName = "EMS_ZX_ZX_US", logisticsCompany = "EMS_ZX_ZX_US" },
+                new Alibaba_Express { displayName = "SF eParcel", serviceName = "SF", logisticsCompany = "SF" }
+            };
+        }
+
+        /// <summary>Declares an order sent with its tracking number; false with rtnErr telling why not.</summary>
+        public bool SubmitTrack(string OrderCode, string TrackCode, string ServiceName, string WebSite, ref string rtnErr)
+        {
+            return Shipped(OrderCode, TrackCode, ref rtnErr);
+        }
+    }
+
+    /// <summary>A logistics service as the marketplace lists it.</summary>
+    public class Alibaba_Express
+    {
+        public string displayName { get; set; }
+        public string serviceName { get; set; }
+        public string logisticsCompany { get; set; }
     }
 }

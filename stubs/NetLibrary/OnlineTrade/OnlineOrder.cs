@@ -1,5 +1,6 @@
 // Stand-in for the marketplaces' order APIs of the maker's NetLibrary.OnlineTrade (see README):
-// their servers can't be reached here, so no order ever comes from them.
+// their servers can't be reached here, so no order ever comes from them, and declaring an order
+// sent answers from its inputs.
 using System;
 using System.Collections.Generic;
 
@@ -31,11 +32,40 @@ namespace NetLibrary.OnlineTrade
             if (string.IsNullOrEmpty(AccessToken)) rtnErr = "the shop has no access token";
             return new List<OnlineOrder>();
         }
+
+        /// <summary>Whether the marketplace would take an order as sent: the shop needs a token, the order a number and a tracking number.</summary>
+        protected bool Shipped(string OrderCode, string TrackCode, ref string rtnErr)
+        {
+            if (string.IsNullOrEmpty(AccessToken)) rtnErr += "the shop has no access token;";
+            else if (string.IsNullOrEmpty(OrderCode) || string.IsNullOrEmpty(TrackCode)) rtnErr += "missing order or tracking number;";
+            else return true;
+            return false;
+        }
     }
 
-    public class EbayApi : OnlineShopApi { }
+    public class EbayApi : OnlineShopApi
+    {
+        public string CertKey { get; set; }
 
-    public class WishApi : OnlineShopApi { }
+        /// <summary>Marks an order shipped with its tracking number: "Success" or "Failure: why".</summary>
+        public string CompleteSale(string Token, string OrderCode, string Carrier, string TrackCode, DateTime? ShippedTime)
+        {
+            string error = "";
+            AccessToken = Token;
+            return Shipped(OrderCode, TrackCode, ref error) ? "Success" : "Failure: " + error;
+        }
+    }
+
+    public class WishApi : OnlineShopApi
+    {
+        /// <summary>Marks an order shipped with its tracking number.</summary>
+        public bool UpTrackTOWish(string Token, string OrderCode, string Provider, string Country, string TrackCode)
+        {
+            string error = "";
+            AccessToken = Token;
+            return Shipped(OrderCode, TrackCode, ref error);
+        }
+    }
 
     public class AmazonApi : OnlineShopApi { }
 }
