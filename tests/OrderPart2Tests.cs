@@ -279,6 +279,8 @@ namespace TradeManage.Tests
         public void ChoosingACourierAndGettingTrackingNumbers()
         {
             string code = Client.Unique("P"), none = Client.Unique("P"), track = Client.Unique("T");
+            // service 9 is the manual courier, which takes any order: the services here get ids past it
+            Client.Sql("select setval(pg_get_serial_sequence('jc_expresspost', 'expresspostid'), greatest(100, (select max(ExpressPostID) from JC_ExpressPost)))");
             int o = Order("State=1", "CountryCode='US'", code), n = Order("State=1", "Post=0", none);
             Assert.StartsWith("该物流渠道没有设置过发货地址", (string)Call("SaveOrderPost", new { list = new[] { new { OrderId = o, Post = 0 } }, PostId = Post("E") }));
             int post = PostWithAddress("E");

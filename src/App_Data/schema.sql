@@ -236,9 +236,13 @@ create table DT_OrderXXInfo (
   PostError varchar(500),
   RevMail varchar(100),
   AddrId int,
-  LeaveWord varchar(1000)
+  LeaveWord varchar(1000),
+  PostOneCode varchar(100),
+  InnerPostId int,
+  InnerCode varchar(100)
 );
--- AddrId：订单的寄件地址 JC_PostAddress.Id(空时用物流服务的)；LeaveWord：导入时的买家留言
+-- AddrId：订单的寄件地址 JC_PostAddress.Id(空时用物流服务的)；LeaveWord：导入时的买家留言；
+-- PostOneCode：OneWorld 的处理号(LogisticsId 是它的物流方式 JC_ShippingMethods.Id)；InnerPostId、InnerCode：线上发货时送到仓库的国内快递 JC_InnerExpress.Id 和它的单号
 
 -- 订单的货物；GoodsSKU、GoodsName 是平台上的，DetailId 是匹配到的规格(匹配前空)，LockNum 已锁定的库存数
 create table DT_OrderGoods (
@@ -285,13 +289,81 @@ create table DT_OrderSpareDetail (
   GoodsNum int
 );
 
--- 订单申请到的跟踪号(重量克)
+-- 订单申请到的跟踪号(重量克)；TrackCode2 第二个号(OneWorld 的处理号)，TrackType 1 向物流接口申请的
 create table DT_TrackCodeApply (
   Id serial primary key,
   OrderId int,
   TrackCode varchar(100),
   Weight int,
-  InDate timestamp
+  InDate timestamp,
+  OrderCode varchar(100),
+  PostId int,
+  TrackCode2 varchar(100),
+  TrackType int,
+  State int,
+  GetDate timestamp,
+  UpdateTime timestamp,
+  InName varchar(50)
+);
+
+-- 物流签收表上扫描签收了的包裹
+create table DT_TrackCodeScan (
+  Id serial primary key,
+  OrderId int,
+  TrackCode varchar(100),
+  SureUserId int,
+  SureDate timestamp
+);
+
+-- 店铺的货物活动
+create table DT_ShopActive (
+  Id serial primary key,
+  ShopId int,
+  GoodsId int,
+  GoodsCode varchar(100),
+  ActiveName varchar(200),
+  StartDate timestamp,
+  EndDate timestamp,
+  InDate timestamp,
+  InName varchar(50)
+);
+
+-- 订单的售后记录；SaleType 售后类型，BackType 退款方式，ImageIds 图片 JC_Resource.id 的逗号列表
+create table DT_OrderSaleBack (
+  Id serial primary key,
+  OrderId int,
+  SaleType int,
+  BackType int,
+  BackDate timestamp,
+  BackMoney numeric(18,2),
+  BackMoneyCode varchar(10),
+  BackReason1 varchar(100),
+  BackReason2 varchar(100),
+  BackReason3 varchar(100),
+  BackRemark varchar(1000),
+  ImageIds varchar(500),
+  InDate timestamp,
+  InName varchar(50),
+  InUserId int
+);
+
+-- 订单的缺货登记
+create table DT_OrderBlank (
+  Id serial primary key,
+  OrderId int,
+  GoodsCode varchar(100),
+  GoodsNum int,
+  Remark varchar(500),
+  State int,
+  InDate timestamp,
+  InName varchar(50)
+);
+
+-- OneWorld 的物流方式
+create table JC_ShippingMethods (
+  Id serial primary key,
+  Code varchar(50),
+  Name varchar(100)
 );
 
 -- 订单配货的排序，按 SortNo：SortType 1 订单优先级，2 订单日期，3 店铺等级，4 金额
@@ -317,7 +389,8 @@ create table DT_Leaveword (
   wordContent text,
   wordCreateCN timestamp,
   isRead boolean default false,
-  BackState int default 0
+  BackState int default 0,
+  typeId varchar(50)
 );
 
 create table TZ_Notice (
@@ -1028,3 +1101,7 @@ insert into DT_PostExcelRow (ColName, ColValue) values
   ('序号', 'IndexNo'), ('订单号', 'PlatOrderCode'), ('跟踪码', 'TrackCode'), ('收件人', 'RevName'), ('收件人电话', 'RevPhone'),
   ('收件国家', 'CountryName'), ('收件州省', 'RevProvince'), ('收件城市', 'RevCity'), ('收件地址', 'RevAddr'), ('收件邮编', 'RevPostCode'),
   ('货物名称', 'GoodsName'), ('数量', 'GoodsNum'), ('重量', 'Weight'), ('申报金额', 'Price'), ('固定值', '0');
+
+-- OneWorld 的物流方式(程序按国家选的几种)
+insert into JC_ShippingMethods (Code, Name) values ('19EURDPDDE', '德国 DPD'), ('CORREOS', '西班牙 Correos'), ('3HPA', '英国 3HPA'),
+  ('REGPOSTHUNINT', '东欧小包'), ('REGHUNUTRINT', '东欧平邮');

@@ -45,6 +45,11 @@ namespace TradeData
         }
 
         /// <summary>逗号分隔的 id 对应的资源</summary>
+        public List<JC_Resource> GetListJC_Resource(string Ids)
+        {
+            return GetResourceList(Ids);
+        }
+
         public List<JC_Resource> GetResourceList(string Ids)
         {
             if (string.IsNullOrEmpty(Ids?.Trim(','))) return new List<JC_Resource>();

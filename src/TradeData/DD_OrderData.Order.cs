@@ -13,7 +13,7 @@ namespace TradeData
         /// <summary>订单和它的收件人、店铺；没有时 null</summary>
         public DT_OrderModel GetOrderModel(int OrderId)
         {
-            return DbHelper.First<DT_OrderModel>("select a.*, b.*, c.ShopName, a.OrderId as Id" + OrderFrom + "where a.OrderId=@p0", OrderId);
+            return DbHelper.First<DT_OrderModel>("select a.*, b.*, c.ShopName, a.OrderId as Id, (select sum(GoodsNum) from DT_OrderGoods where OrderId=a.OrderId)::int as GoodsNum" + OrderFrom + "where a.OrderId=@p0", OrderId);
         }
 
         public DT_OrderModel GetOrderPrintModel(int OrderId)

@@ -204,6 +204,12 @@ namespace TradeData
         {
             DbHelper.Execute("delete from HW_GoodsInList where DetailId=@p0; delete from HW_GoodsDetail where DetailId=@p0", DetailId);
         }
+
+        /// <summary>公司里这个编号的货物，没有时 0</summary>
+        public static int GetGoodsId(int CompanyId, string GoodsCode)
+        {
+            return Convert.ToInt32(DbHelper.Scalar("select GoodsId from HW_GoodsInfo where CompanyId=@p0 and GoodsCode=@p1 limit 1", CompanyId, GoodsCode ?? "") ?? 0);
+        }
     }
 
     public partial class BaseService

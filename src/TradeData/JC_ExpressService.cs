@@ -47,10 +47,27 @@ namespace TradeData
             return DbHelper.First<JC_Express>(ServiceExpress, PostId, 0);
         }
 
-        /// <summary>公司的物流服务，DefaultAddr 是它的寄件地址</summary>
+        /// <summary>公司的物流服务，DefaultAddr 是它的寄件地址，LogisticsName 是物流商的名称</summary>
         public JC_ExpressPost GetExpressModel(int CompanyId, int PostId)
         {
-            return DbHelper.First<JC_ExpressPost>("select *, AddrId as DefaultAddr from JC_ExpressPost where ExpressPostID=@p1 and CompanyId=@p0", CompanyId, PostId);
+            return DbHelper.First<JC_ExpressPost>("select p.*, p.AddrId as DefaultAddr, e.Name as LogisticsName from JC_ExpressPost p left join JC_Express e on e.ExpressID=p.ExpressID where p.ExpressPostID=@p1 and p.CompanyId=@p0", CompanyId, PostId);
+        }
+
+        /// <summary>比利时小包、德邮也用导入的快递单号</summary>
+        public string GetGZExpressCodeBP(int CompanyId, int PostId)
+        {
+            return GetInnerExpressCode(CompanyId, PostId);
+        }
+
+        /// <summary>公司的(第一个)寄件地址</summary>
+        public JC_PostAddress GetSendAddress(int CompanyId)
+        {
+            return DbHelper.First<JC_PostAddress>("select * from JC_PostAddress where CompanyId=@p0 order by Id limit 1", CompanyId);
+        }
+
+        public List<ShippingMethods> GetShippingMethods()
+        {
+            return DbHelper.Query<ShippingMethods>("select * from JC_ShippingMethods order by Id");
         }
 
         /// <summary>物流服务的重量限制(克)，没设时 0</summary>

@@ -56,6 +56,8 @@ namespace TradeModel
         public int? IsLeaveWord { get; set; }
         public string ErrorInfo { get; set; }
         public string PostError { get; set; }
+        /// <summary>OneWorld 的处理号</summary>
+        public string PostOneCode { get; set; }
         /// <summary>物流服务的名称</summary>
         public string LocalPost { get; set; }
         public string PrintTemplateName { get; set; }
@@ -87,6 +89,8 @@ namespace TradeModel
         public decimal? Weight { get; set; }
         public int? Solid { get; set; }
         public string GoodsEnglisgName { get; set; }
+        /// <summary>报关单价(美元)，没有时 OneWorld 按 5</summary>
+        public decimal? BGPrice { get; set; }
     }
 
     /// <summary>订单货物锁定的一批库存</summary>
@@ -228,14 +232,22 @@ namespace TradeModel
         ToSend = 3
     }
 
-    /// <summary>订单申请到的跟踪号</summary>
+    /// <summary>订单申请到的跟踪号；TrackCode2 是第二个号(OneWorld 的处理号)，TrackType 1 向物流接口申请的</summary>
     [Serializable]
     public class DT_TrackCodeApply
     {
         public int? Id { get; set; }
         public int? OrderId { get; set; }
+        public string OrderCode { get; set; }
+        public int? PostId { get; set; }
         public string TrackCode { get; set; }
+        public string TrackCode2 { get; set; }
+        public int? TrackType { get; set; }
+        public int? State { get; set; }
         public int? Weight { get; set; }
+        public DateTime? GetDate { get; set; }
+        public DateTime? UpdateTime { get; set; }
+        public string InName { get; set; }
     }
 
     /// <summary>订单配货排序的一项</summary>
@@ -261,6 +273,8 @@ namespace TradeModel
         public int? NoBuy { get; set; }
         /// <summary>公司称重允许的误差(%)</summary>
         public int? WeightRate { get; set; }
+        /// <summary>货物件数</summary>
+        public int? GoodsNum { get; set; }
     }
 
     /// <summary>订单的货物行，修改订单时用</summary>
@@ -364,5 +378,98 @@ namespace TradeModel
         public int? SNum { get; set; }
         public int? ENum { get; set; }
         public string DYNum { get; set; }
+    }
+
+    /// <summary>买家留言(orderId 是平台订单号)；typeId 是平台上留言的类别</summary>
+    [Serializable]
+    public class DT_Leaveword
+    {
+        public int? Id { get; set; }
+        public int? ShopId { get; set; }
+        public string ShopName { get; set; }
+        public string orderId { get; set; }
+        public string typeId { get; set; }
+        public string senderName { get; set; }
+        public string wordContent { get; set; }
+        public DateTime? wordCreateCN { get; set; }
+        public bool? isRead { get; set; }
+        public int? BackState { get; set; }
+    }
+
+    /// <summary>店铺的货物活动</summary>
+    [Serializable]
+    public class DT_ShopActive
+    {
+        public int? Id { get; set; }
+        public int? ShopId { get; set; }
+        public string ShopName { get; set; }
+        public int? GoodsId { get; set; }
+        public string GoodsCode { get; set; }
+        public string ActiveName { get; set; }
+        public DateTime? StartDate { get; set; }
+        public DateTime? EndDate { get; set; }
+        public DateTime? InDate { get; set; }
+        public string InName { get; set; }
+    }
+
+    /// <summary>物流签收表的一个包裹：发出的订单和它的跟踪号，IsSure 1 已扫描签收</summary>
+    [Serializable]
+    public class DT_TrackCodeScan
+    {
+        public int? OrderId { get; set; }
+        public string PlatOrderCode { get; set; }
+        public string TrackCode { get; set; }
+        public int? PostId { get; set; }
+        public DateTime? PostDate { get; set; }
+        public decimal? TotalWeight { get; set; }
+        public int? IsSure { get; set; }
+        public int? SureUserId { get; set; }
+        public DateTime? SureDate { get; set; }
+    }
+
+    /// <summary>订单的售后(退款、重发)记录；ImageIds 是图片 JC_Resource.id 的逗号列表</summary>
+    [Serializable]
+    public class DT_OrderSaleBack
+    {
+        public int? Id { get; set; }
+        public int? OrderId { get; set; }
+        public int? SaleType { get; set; }
+        public int? BackType { get; set; }
+        public DateTime? BackDate { get; set; }
+        public decimal? BackMoney { get; set; }
+        public string BackMoneyCode { get; set; }
+        public string BackReason1 { get; set; }
+        public string BackReason2 { get; set; }
+        public string BackReason3 { get; set; }
+        public string BackRemark { get; set; }
+        public string ImageIds { get; set; }
+        public DateTime? InDate { get; set; }
+        public string InName { get; set; }
+        public int? InUserId { get; set; }
+        public List<JC_Resource> imglist { get; set; }
+    }
+
+    /// <summary>订单的缺货登记；State 1 登记了</summary>
+    [Serializable]
+    public class DT_OrderBlank
+    {
+        /// <summary>0 时新登记</summary>
+        public int Id { get; set; }
+        public int? OrderId { get; set; }
+        public string GoodsCode { get; set; }
+        public int? GoodsNum { get; set; }
+        public string Remark { get; set; }
+        public int? State { get; set; }
+        public DateTime? InDate { get; set; }
+        public string InName { get; set; }
+    }
+
+    /// <summary>OneWorld 的物流方式(ShippingMethod 的代码)</summary>
+    [Serializable]
+    public class ShippingMethods
+    {
+        public int? Id { get; set; }
+        public string Code { get; set; }
+        public string Name { get; set; }
     }
 }

@@ -89,6 +89,8 @@ namespace TradeModel
         public string vipcode { get; set; }
         /// <summary>顺丰的快件产品类别(没有 operationtype 时)</summary>
         public string transpotid { get; set; }
+        /// <summary>物流商(JC_Express)的名称</summary>
+        public string LogisticsName { get; set; }
     }
 
     /// <summary>物流商和它的打印模板</summary>

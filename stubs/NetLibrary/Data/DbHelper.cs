@@ -192,6 +192,7 @@ namespace NetLibrary.Data
         {
             switch (type)
             {
+                case DbType.Boolean: return Convert.ToBoolean(value);
                 case DbType.Int32: return Convert.ToInt32(value);
                 case DbType.Int64: return Convert.ToInt64(value);
                 case DbType.Decimal: return Convert.ToDecimal(value);

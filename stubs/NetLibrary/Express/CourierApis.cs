@@ -1,4 +1,5 @@
-// Stand-in for the maker's NetLibrary.Express courier APIs (China Post EUB, Belgium post, SF) and
+// Stand-in for the maker's NetLibrary.Express courier APIs (China Post EUB, Belgium post, SF, Wish's
+// post, YanWen) and
 // its courier type list GoodsFlowComtype (see README). The couriers' servers can't be reached here:
 // SendGoods answers from its input, a tracking number made from the order's number, without network I/O.
 using System;
@@ -129,9 +130,10 @@ namespace NetLibrary.Express
     public class sf_Goods
     {
         public string name { get; set; }
+        public string ename { get; set; }
         public int count { get; set; }
         public string unit { get; set; }
-        public decimal weight { get; set; }
+        public decimal? weight { get; set; }
         public decimal amount { get; set; }
         public string currency { get; set; }
         public string source_area { get; set; }
@@ -180,6 +182,92 @@ namespace NetLibrary.Express
         public string SendGoods(sf_Order order, ref string Error)
         {
             return Waybill.Number(CheckCode, order.orderid, order.ListGoods == null ? 0 : order.ListGoods.Count, "SF", "", ref Error);
+        }
+
+        /// <summary>The same for its US and European services.</summary>
+        public string SendOU(sf_Order order, ref string Error)
+        {
+            return SendGoods(order, ref Error);
+        }
+    }
+
+    /// <summary>Wish's post (WishYou): the parcel is this object's fields; api_key is the account's key.</summary>
+    public class WishYouApi
+    {
+        public string api_key { get; set; }
+        public int bid { get; set; }
+        public int zx_type { get; set; }
+        public string guid { get; set; }
+        public int otype { get; set; }
+        public string from { get; set; }
+        public string sender_addres { get; set; }
+        public string sender_city { get; set; }
+        public string sender_province { get; set; }
+        public string sender_phone { get; set; }
+        public string CustomName { get; set; }
+        public string to_local { get; set; }
+        public string recipient_addres { get; set; }
+        public string recipient_addres_local { get; set; }
+        public string recipient_country_short { get; set; }
+        public string recipient_country_local { get; set; }
+        public string recipient_province { get; set; }
+        public string recipient_province_local { get; set; }
+        public string recipient_city { get; set; }
+        public string recipient_city_local { get; set; }
+        public string recipient_postcode { get; set; }
+        public string recipient_phone { get; set; }
+        public string content { get; set; }
+        public int type_no { get; set; }
+        public string weight { get; set; }
+        public int num { get; set; }
+        public string price { get; set; }
+        public string from_country { get; set; }
+        public string user_desc { get; set; }
+        public string trande_no { get; set; }
+        public string trade_amount { get; set; }
+
+        /// <summary>The tracking number ("WI" + order number), or "失败:" and why.</summary>
+        public string SendGood(WishYouApi api)
+        {
+            string error = "";
+            string number = Waybill.Number(api.api_key, api.trande_no, api.num, "WI", "", ref error);
+            return number != "" ? number : "失败:" + error;
+        }
+    }
+
+    public class YW_Order
+    {
+        public string Channel { get; set; }
+        public string d_address { get; set; }
+        public string d_City { get; set; }
+        public string d_contact { get; set; }
+        public string d_country { get; set; }
+        public string d_email { get; set; }
+        public string d_mobile { get; set; }
+        public string d_postcode { get; set; }
+        public string d_State { get; set; }
+        public string d_tel { get; set; }
+        public int GoodsNum { get; set; }
+        public decimal delcarevalue { get; set; }
+        public string cnname { get; set; }
+        public string enname { get; set; }
+        public decimal weight { get; set; }
+    }
+
+    /// <summary>YanWen's parcels.</summary>
+    public class YanWenApi
+    {
+        public string UserCode { get; set; }
+        public string CheckCode { get; set; }
+
+        /// <summary>The tracking number, made from the channel and the receiver ("YW" + digits + "CN"), or "失败:" and why.</summary>
+        public string GetTrackCode(YW_Order order)
+        {
+            string error = "";
+            int hash = 17;
+            foreach (char c in order.Channel + order.d_contact + order.d_address + order.d_postcode) hash = unchecked(hash * 31 + c);
+            string number = Waybill.Number(CheckCode, ((uint)hash).ToString("D10"), order.GoodsNum, "YW", "CN", ref error);
+            return number != "" ? number : "失败:" + error;
         }
     }
 }

@@ -2,6 +2,9 @@
 // reached here, so it answers from its inputs, without network I/O (see README).
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Web.Script.Serialization;
+using NetLibrary.LogisticsProvider;
 
 namespace NetLibrary.OnlineTrade
 {
@@ -67,6 +70,58 @@ namespace NetLibrary.OnlineTrade
         public bool SubmitTrack(string OrderCode, string TrackCode, string ServiceName, string WebSite, ref string rtnErr)
         {
             return Shipped(OrderCode, TrackCode, ref rtnErr);
+        }
+
+        /// <summary>Marks a buyer's message read; rtnErr tells why it could not.</summary>
+        public void UpdateWordState(string typeId, ref string rtnErr)
+        {
+            if (string.IsNullOrEmpty(AccessToken)) rtnErr = "the shop has no access token";
+        }
+
+        /// <summary>The online logistics services an order can take.</summary>
+        public List<logisticsService> getOnlineLogistics(string OrderCode, ref string rtnErr)
+        {
+            if (string.IsNullOrEmpty(AccessToken))
+            {
+                rtnErr = "the shop has no access token";
+                return null;
+            }
+            return new List<logisticsService>
+            {
+                new logisticsService { logisticsServiceId = "CAINIAO_STANDARD", logisticsServiceName = "AliExpress Standard Shipping" },
+                new logisticsService { logisticsServiceId = "CAINIAO_ECONOMY", logisticsServiceName = "AliExpress Saver Shipping" }
+            };
+        }
+
+        /// <summary>Creates the online logistics order of a trade order (goods from the domestic courier's number to the service's warehouse); null with rtnErr when not.</summary>
+        public warehouseService createWarehouseOrder(string tradeOrderId, string tradeOrderFrom, string warehouseCarrierService, string domesticLogisticsCompanyId,
+            string domesticLogisticsCompany, string domesticTrackingNo, string declareProductDTOs, string addressDTOs, ref string rtnErr)
+        {
+            if (string.IsNullOrEmpty(AccessToken)) rtnErr = "the shop has no access token";
+            else if (string.IsNullOrEmpty(tradeOrderId) || string.IsNullOrEmpty(warehouseCarrierService)) rtnErr = "missing order or logistics service";
+            else return new warehouseService { errorCode = "1" };
+            return null;
+        }
+
+        /// <summary>The international tracking number of an order's online logistics ("LP" + order number).</summary>
+        public List<logisticsOrder> getOnlineLogisticsInfo(string OrderCode, ref string rtnErr)
+        {
+            if (string.IsNullOrEmpty(AccessToken))
+            {
+                rtnErr = "the shop has no access token";
+                return null;
+            }
+            return new List<logisticsOrder> { new logisticsOrder { internationallogisticsId = "LP" + OrderCode } };
+        }
+
+        /// <summary>The labels of the parcels (a JSON list of Logistics) as a PDF file; returns its path from the web root, "" when none.</summary>
+        public string GetPrintInfo(string logisticsList, ref string rtnErr)
+        {
+            List<string> codes = new JavaScriptSerializer().Deserialize<List<Logistics>>(logisticsList).Select(l => l.internationalLogisticsId).Where(c => !string.IsNullOrEmpty(c)).ToList();
+            if (string.IsNullOrEmpty(AccessToken)) rtnErr = "the shop has no access token";
+            else if (codes.Count == 0) rtnErr = "no tracking numbers";
+            else return Express.Label.Write("AliExpress", codes);
+            return "";
         }
     }
 
