@@ -239,10 +239,12 @@ create table DT_OrderXXInfo (
   LeaveWord varchar(1000),
   PostOneCode varchar(100),
   InnerPostId int,
-  InnerCode varchar(100)
+  InnerCode varchar(100),
+  CustomID varchar(200)
 );
 -- AddrId：订单的寄件地址 JC_PostAddress.Id(空时用物流服务的)；LeaveWord：导入时的买家留言；
--- PostOneCode：OneWorld 的处理号(LogisticsId 是它的物流方式 JC_ShippingMethods.Id)；InnerPostId、InnerCode：线上发货时送到仓库的国内快递 JC_InnerExpress.Id 和它的单号
+-- PostOneCode：OneWorld 的处理号(LogisticsId 是它的物流方式 JC_ShippingMethods.Id)；InnerPostId、InnerCode：线上发货时送到仓库的国内快递 JC_InnerExpress.Id 和它的单号；
+-- CustomID：买家(回头客户统计按收件人邮箱、它和收件人分组)
 
 -- 订单的货物；GoodsSKU、GoodsName 是平台上的，DetailId 是匹配到的规格(匹配前空)，LockNum 已锁定的库存数
 create table DT_OrderGoods (
@@ -667,8 +669,11 @@ create table HW_GoodsInfo (
   Remark varchar(500),
   InDate timestamp,
   UpdateDate timestamp,
-  UpdateName varchar(50)
+  UpdateName varchar(50),
+  SupplierId varchar(500),
+  GoodsSupplyCode varchar(100)
 );
+-- SupplierId：供应商名称(逗号分开，统计按它查)；GoodsSupplyCode：货物在供应商那里的编号
 
 -- 货物的规格；GoodsNum 库存，GoodsInNum 采购在途，GoodsPlanNum 订单需求，GoodsLockNum 订单锁定
 create table HW_GoodsDetail (
@@ -985,6 +990,12 @@ create function dbo.GetGoodsNum(int) returns int as
 create function datetime_ge_days(timestamp, int) returns boolean as 'select $1 >= timestamp ''1900-01-01'' + $2 * interval ''1 day''' language sql immutable;
 create operator >= (leftarg = timestamp, rightarg = int, function = datetime_ge_days);
 
+-- 金额按公司的汇率(JC_Money.MoneyRate：一个货币单位合多少人民币，没设的货币按 1)换成人民币、美元
+create function dbo.MoneyRate(text, int) returns numeric as
+  'select coalesce((select MoneyRate from JC_Money where CompanyId = $2 and MoneyCode = $1 order by Id limit 1), 1)' language sql stable;
+create function dbo.MoneyChange(numeric, text, int) returns numeric as 'select round($1 * dbo.MoneyRate($2, $3), 2)' language sql stable;
+create function dbo.MoneyUSDChange(numeric, text, int) returns numeric as 'select round($1 * dbo.MoneyRate($2, $3) / dbo.MoneyRate(''USD'', $3), 2)' language sql stable;
+
 -- 物流服务的 Excel 导出模板和它的列；DT_PostExcelRow 是可选的订单列
 create table DT_PostExcelTemp (
   ExcelId serial primary key,
@@ -1021,6 +1032,28 @@ create table JC_ShopData (
   InDate timestamp,
   InName varchar(50),
   InUserId int
+);
+
+-- 统计报表和它的列：ColValue 是报表查询的列，ColType str、int、dec(int、dec 的 IsSum 为 1 时合计)、date1 日期、date2 日期时间；
+-- 值符合 ContionType("=" 等于 SValue，">" 在 SValue、EValue 之间，">=" 含两端)时显示为 ColColor；IsExcel 为 1 的列导出到 Excel
+create table JC_Report (
+  ReportId int primary key,
+  ReportName varchar(100)
+);
+
+create table JC_RepoartCols (
+  Id serial primary key,
+  ReportId int,
+  SortNo int,
+  ColName varchar(50),
+  ColValue varchar(50),
+  ColType varchar(10) default 'str',
+  IsSum int default 0,
+  IsExcel int default 1,
+  ContionType varchar(10),
+  SValue varchar(50),
+  EValue varchar(50),
+  ColColor varchar(20)
 );
 
 -- 从平台接口取来的订单
@@ -1105,3 +1138,30 @@ insert into DT_PostExcelRow (ColName, ColValue) values
 -- OneWorld 的物流方式(程序按国家选的几种)
 insert into JC_ShippingMethods (Code, Name) values ('19EURDPDDE', '德国 DPD'), ('CORREOS', '西班牙 Correos'), ('3HPA', '英国 3HPA'),
   ('REGPOSTHUNINT', '东欧小包'), ('REGHUNUTRINT', '东欧平邮');
+
+-- 统计报表和它们的列(报表查询的列)
+insert into JC_Report (ReportId, ReportName) values (1, '店铺日销售统计'), (2, '销量统计'), (3, '回头客户统计'), (4, '热销统计'), (6, '回款统计'), (8, '缺货统计'), (10, 'SKU销量统计');
+insert into JC_RepoartCols (ReportId, SortNo, ColName, ColValue, ColType, IsSum, IsExcel) values
+  (1, 1, '店铺', 'ShopName', 'str', 0, 1), (1, 2, '订单数', 'OrderNum', 'int', 1, 1), (1, 3, '美元金额', 'USDMoney', 'dec', 1, 1), (1, 4, '人民币金额', 'RMBMoney', 'dec', 1, 1),
+  (1, 5, '客单价(美元)', 'AvgPrice', 'dec', 0, 0), (1, 6, '好评率', 'GoodRate', 'dec', 0, 1), (1, 7, 'ODR', 'ODR', 'dec', 0, 1), (1, 8, '货物描述', 'DSRGoods', 'dec', 0, 1),
+  (1, 9, '服务', 'DSRService', 'dec', 0, 1), (1, 10, '物流', 'DSRPost', 'dec', 0, 1),
+  (2, 1, '货物名称', 'GoodsName', 'str', 0, 1), (2, 2, '货物编号', 'GoodsOldCode', 'str', 0, 1), (2, 3, '规格编号', 'TypeCode', 'str', 0, 1), (2, 4, '规格', 'TypeDesc', 'str', 0, 1),
+  (2, 5, '销量', 'GoodsNum', 'int', 1, 1), (2, 6, '订单数', 'OrderNum', 'int', 1, 1), (2, 7, '订单金额', 'TotalPrice', 'dec', 1, 1),
+  (3, 1, '邮箱', 'RevMail', 'str', 0, 1), (3, 2, '买家', 'CustomID', 'str', 0, 1), (3, 3, '收件人', 'RevName', 'str', 0, 1), (3, 4, '订单数', 'OrderNum', 'int', 1, 1),
+  (3, 5, '订单金额', 'TotalPrice', 'dec', 1, 1),
+  (4, 1, '货物编号', 'GoodsOldCode', 'str', 0, 1), (4, 2, '货物名称', 'GoodsName', 'str', 0, 1), (4, 3, '规格', 'TypeDesc', 'str', 0, 1), (4, 4, '销量', 'GoodsNum', 'int', 1, 1),
+  (4, 5, '订单数', 'OrderNum', 'int', 1, 1), (4, 6, '可用库存', 'LeftNum', 'int', 0, 1), (4, 7, '供应商', 'Supplier', 'str', 0, 1), (4, 8, '供应商货号', 'GoodsSupplyCode', 'str', 0, 1),
+  (4, 9, '进价', 'Price', 'dec', 0, 1),
+  (6, 1, '部门', 'DeptName', 'str', 0, 1), (6, 2, '店铺', 'ShopName', 'str', 0, 1), (6, 3, '订单号', 'PlatOrderCode', 'str', 0, 1), (6, 4, '回款日期', 'BackDate', 'date1', 0, 1),
+  (6, 5, '登记时间', 'InDate', 'date2', 0, 1), (6, 6, '金额', 'BackMoney', 'dec', 1, 1), (6, 7, '退款方式', 'BackType', 'str', 0, 1), (6, 8, '币种', 'BackMoneyCode', 'str', 0, 1),
+  (6, 9, '原因一', 'BackReason1', 'str', 0, 1), (6, 10, '原因二', 'BackReason2', 'str', 0, 1), (6, 11, '原因三', 'BackReason3', 'str', 0, 1), (6, 12, '备注', 'BackRemark', 'str', 0, 1),
+  (8, 1, '店铺', 'ShopName', 'str', 0, 1), (8, 2, '货物编号', 'GoodsOldCode', 'str', 0, 1), (8, 3, '货物名称', 'GoodsName', 'str', 0, 1), (8, 4, '规格', 'TypeDesc', 'str', 0, 1),
+  (8, 5, '缺货数', 'GoodsNum', 'int', 1, 1), (8, 6, '供应商', 'Supplier', 'str', 0, 1),
+  (10, 1, '货物编号', 'GoodsOldCode', 'str', 0, 1), (10, 2, '当天订单数', 'OrderNum', 'int', 1, 1), (10, 3, '当天金额', 'TotalPrice', 'dec', 1, 1),
+  (10, 4, '期间订单数', 'OrderNum1', 'int', 1, 1), (10, 5, '期间金额', 'TotalPrice1', 'dec', 1, 1), (10, 6, '日均订单数', 'AvgOrderNum', 'int', 0, 1);
+-- 颜色：订单多的店铺、回头多的客户、卖得多的货物绿色，可用库存不足、回款多的红色
+update JC_RepoartCols set ContionType = '>=', SValue = '100', EValue = '99999999', ColColor = 'green' where ReportId in (1, 2) and ColValue in ('OrderNum', 'GoodsNum');
+update JC_RepoartCols set ContionType = '>=', SValue = '3', EValue = '99999999', ColColor = 'green' where ReportId = 3 and ColValue = 'OrderNum';
+update JC_RepoartCols set ContionType = '>', SValue = '-99999999', EValue = '0', ColColor = 'red' where ReportId = 4 and ColValue = 'LeftNum';
+update JC_RepoartCols set ContionType = '>=', SValue = '100', EValue = '99999999', ColColor = 'red' where ReportId = 6 and ColValue = 'BackMoney';
+update JC_RepoartCols set ContionType = '>=', SValue = '10', EValue = '99999999', ColColor = 'green' where ReportId = 10 and ColValue = 'AvgOrderNum';

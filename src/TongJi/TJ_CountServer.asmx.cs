@@ -11,6 +11,7 @@ using System.Data.Common;
 using TradeModel;
 using TradeData;
 using NetLibrary;
+using NetLibrary.Data;
 namespace TradeManage.TongJi
 {
     /// <summary>
@@ -904,7 +905,7 @@ namespace TradeManage.TongJi
                     row["GNPostFee"] = GNPostFee.ToString("0.00");
                     if (model.FactMoney.HasValue)
                     {
-                        row["FactMoney"] = (model.FactMoney.Value - GoodsFee - GNPostFee - 2).ToString("0.00");
+                        row["FactMoney"] = (model.FactMoney.Value - GoodsFee - GNPostFee - PersonFee.Value).ToString("0.00");
                     }
                     row["PersonMoney"] = PersonFee.Value.ToString("f1");
 
@@ -1181,7 +1182,7 @@ namespace TradeManage.TongJi
                     row["GNPostFee"] = GNPostFee.ToString("0.00");
                     if (model.FactMoney.HasValue)
                     {
-                        row["FactMoney"] = (model.FactMoney.Value - GoodsFee - GNPostFee - 2).ToString("0.00");
+                        row["FactMoney"] = (model.FactMoney.Value - GoodsFee - GNPostFee - PersonFee.Value).ToString("0.00");
                     }
                     row["PersonMoney"] =PersonFee.Value.ToString("f1");
                     List<TJ_SaleMoeny> m5 = list;
@@ -1469,7 +1470,7 @@ namespace TradeManage.TongJi
                     row["GNPostFee"] = GNPostFee.ToString("0.00");
                     if (model.FactMoney.HasValue)
                     {
-                        row["FactMoney"] = (model.FactMoney.Value - GoodsFee - GNPostFee - 2).ToString("0.00");
+                        row["FactMoney"] = (model.FactMoney.Value - GoodsFee - GNPostFee - PersonFee.Value).ToString("0.00");
                     }
                     row["PersonMoney"] = PersonFee.Value.ToString("f1");
                     List<TJ_SaleMoeny> m5 = list;
@@ -1745,7 +1746,7 @@ namespace TradeManage.TongJi
                     row["GNPostFee"] = GNPostFee.ToString("0.00");
                     if (model.FactMoney.HasValue)
                     {
-                        row["FactMoney"] = (model.FactMoney.Value - GoodsFee - GNPostFee - 2).ToString("0.00");
+                        row["FactMoney"] = (model.FactMoney.Value - GoodsFee - GNPostFee - PersonFee.Value).ToString("0.00");
                     }
                     row["PersonMoney"] = PersonFee.Value.ToString("f1");
                     List<TJ_SaleMoeny> m5 = list;
@@ -2358,15 +2359,15 @@ where b.CompanyId="+CompanyId+where+@" and a.BackMoney  is not null
             }
             if (GoodsCode != "")
             {
-                where1 = where1 + " where d.GoodsOldCode='" + SqlEscape(GoodsCode) + "' ";
+                where1 = where1 + " where b.GoodsOldCode='" + SqlEscape(GoodsCode) + "' ";
             }
             if (where1 != "" && Supplier != "")
             {
-                where1 = where1 + " and d.SupplierId like '%" + SqlEscape(Supplier) + "%' ";
+                where1 = where1 + " and b.SupplierId like '%" + SqlEscape(Supplier) + "%' ";
             }
             else if (where1 == "" && Supplier != "")
             {
-                where1 = where1 + " where d.SupplierId like '%" + SqlEscape(Supplier) + "%' ";
+                where1 = where1 + " where b.SupplierId like '%" + SqlEscape(Supplier) + "%' ";
             }
 
             string sql = @"select d.ShopName,b.GoodsOldCode,b.GoodsName,a.GoodsNum,Supplier=b.SupplierId,c.TypeDesc from (

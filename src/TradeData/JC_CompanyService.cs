@@ -23,6 +23,12 @@ namespace TradeData
             DbHelper.Execute("update JC_Company set State=@p1 where CompanyID=@p0", CompanyID, State);
         }
 
+        /// <summary>公司的人工费(每单)</summary>
+        public static void UpdatePersonFee(int CompanyID, decimal PersonFee)
+        {
+            DbHelper.Execute("update JC_Company set PersonFee=@p1 where CompanyID=@p0", CompanyID, PersonFee);
+        }
+
         public static JC_Company GetModel(int CompanyID)
         {
             return DbHelper.First<JC_Company>("select * from JC_Company where CompanyID=@p0", CompanyID);

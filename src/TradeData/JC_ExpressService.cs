@@ -102,6 +102,17 @@ namespace TradeData
             DbHelper.Execute("delete from JC_ExpressCode where Id=@p0", Id);
         }
 
+        /// <summary>公司的物流服务和它们的运费折扣 OffNum(实际运费 = 运费 × OffNum)</summary>
+        public List<JC_ExpressPost> GetExpressOff(int CompanyId)
+        {
+            return DbHelper.Query<JC_ExpressPost>("select * from JC_ExpressPost where CompanyId=@p0 order by ExpressPostID", CompanyId);
+        }
+
+        public void UpdateExpressOff(int ExpressPostID, decimal OffNum)
+        {
+            DbHelper.Execute("update JC_ExpressPost set OffNum=@p1 where ExpressPostID=@p0", ExpressPostID, OffNum);
+        }
+
         public static List<JC_ExpressCode> GetListJC_ExpressCode(RefParameterCollection where, int PageIndex, int PageSize, string OrderBy, out int RowCount)
         {
             return DbHelper.QueryPage<JC_ExpressCode>("select a.* from JC_ExpressCode a where {where}", where, OrderBy, PageIndex, PageSize, out RowCount);

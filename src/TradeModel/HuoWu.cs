@@ -74,6 +74,8 @@ namespace TradeModel
     public class HW_GoodsInList
     {
         public int? InId { get; set; }
+        /// <summary>销售利润里是订单货物的 DT_OrderGoods.Id(Price、PostPrice 是它的单件进价、国内运费)</summary>
+        public int? Id { get; set; }
         public int? DetailId { get; set; }
         public int? StoreId { get; set; }
         public int? PostionId { get; set; }
@@ -404,6 +406,10 @@ namespace TradeModel
     {
         public string[] categories { get; set; }
         public string Data { get; set; }
+        /// <summary>表格的列和格(订单统计)；Error 是不能统计的原因</summary>
+        public List<DT_OrderCountItem> listItem { get; set; }
+        public List<DT_OrderCount1> listData { get; set; }
+        public string Error { get; set; }
     }
 
     [Serializable]

@@ -7,7 +7,7 @@ namespace NetLibrary.Data
     public static class DataTableExtension
     {
         /// <summary>The rows of dt as entities, each column into the property of its name.</summary>
-        public static List<T> ToList<T>(DataTable dt) where T : new()
+        public static List<T> ToList<T>(this DataTable dt) where T : new()
         {
             using (DataTableReader reader = dt.CreateDataReader())
             {
