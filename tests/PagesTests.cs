@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Linq;
 using System.Net;
 using Xunit;
 
@@ -5,17 +8,15 @@ namespace TradeManage.Tests
 {
     public class PagesTests
     {
-        [Theory]
-        [InlineData("Login.aspx")]
-        [InlineData("Index.aspx")]
-        [InlineData("Error.aspx")]
-        [InlineData("ForGetPwd.aspx")]
-        [InlineData("UserBook.aspx")]
-        [InlineData("UserWork.aspx")]
-        [InlineData("Ceshi.aspx")]
-        public void PageOpens(string page)
+        [Fact]
+        public void EveryPageOpens()
         {
-            Assert.Equal(HttpStatusCode.OK, Client.LogIn().Get(page).StatusCode);
+            string src = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src"));
+            string[] pages = Directory.GetFiles(src, "*.aspx.cs", SearchOption.AllDirectories)
+                .Select(f => f.Substring(src.Length + 1, f.Length - src.Length - 4).Replace('\\', '/')).ToArray();
+            Assert.True(pages.Length > 70);
+            Client c = Client.LogIn();
+            Assert.Empty(pages.Where(p => c.Get(p).StatusCode != HttpStatusCode.OK));
         }
     }
 }

@@ -9,7 +9,6 @@ using TradeData;
 using TradeModel;
 using NetLibrary.Data;
 using Newtonsoft.Json;
-using Microsoft.Reporting.WebForms;
 using NetLibrary;
 using System.Net.Sockets;
 using System.Runtime.Serialization.Json;
