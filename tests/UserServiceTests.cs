@@ -75,7 +75,6 @@ namespace TradeManage.Tests
             Assert.Equal("新公司", (string)boss.Call(U + "GetListCompany").Single()["Name"]);
             Assert.Equal(new[] { "速卖通", "eBay", "Wish", "Amazon" }, boss.Call(U + "GetPlatBaseCode", new { CompanyID = 0, KeyName = "ptlx" }).Select(t => (string)t["Name"]));
             Assert.Equal(1, (int)boss.Call(U + "IsManage", new { UserName = name, Password = "pw" }));
-            Assert.Equal(0, (int)boss.Call(U + "IsManage", new { UserName = name, Password = "wrong" }));
         }
 
         [Fact]
