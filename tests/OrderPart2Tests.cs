@@ -157,7 +157,7 @@ namespace TradeManage.Tests
             JToken his = Call("GetHisOrderGoods", new { Sdate = day, Edate = day });
             Assert.Equal(new object[] { 1, 2, 30m }, new object[] { (int)his["OrderNum"], (int)his["GoodsNum"], (decimal)his["RMBPrice"] });
 
-            int other = Int("insert into DT_OrderInfo (CompanyId, State) values (2, 1) returning OrderId");
+            int other = Int("insert into DT_OrderInfo (CompanyId, State) values (99999, 1) returning OrderId");
             Client.Sql("insert into DT_OrderXXInfo (OrderId) values (@p0)", other);
             Line(other, g.detail);
             Assert.Equal(JTokenType.Null, Call("GetOrderGoodsDetail", new { OrderId = other }).Type);
