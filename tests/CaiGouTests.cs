@@ -83,7 +83,6 @@ namespace TradeManage.Tests
             Assert.Equal(5, (int)Call("GetPurchaseGoodsList", new { ChaseId = chase }).Single()["BuyNum"]);
             Assert.Equal(3, (int)Call("GetPurchaseModel", new { ChaseId = split })["GoodsNum"]);
 
-            object byCode(int type) => new { IsDetail = 1, ChaseCodeType = 3, ChaseCode = g.code, NameType = type, Name = g.code, SNum = -1, ENum = -1, SPrice = -1, EPrice = -1, DHState = -1, DateType = 0, State = -1, SDate = (DateTime?)null, EDate = (DateTime?)null, PageIndex = 1, PageSize = 10 };
             Assert.Equal(2, (int)Call("GetListCG_PurchaseForTM", new { IsDetail = 1, ChaseCodeType = 3, ChaseCode = g.code, DateType = 0, SNum = -1, ENum = -1, SPrice = -1, EPrice = -1, DHState = -1, State = -1, PostState = 0, IsGC = 0, IsBH = 0, Supplier = "", BuyAccount = "0", SDate = (DateTime?)null, EDate = (DateTime?)null, PageIndex = 1, PageSize = 10 })["RowCount"]);
             JToken page = Call("GetListCG_Purchase", new { IsDetail = 1, ChaseCodeType = 0, ChaseCode = "", NameType = 1, Name = "管理员", SNum = 2, ENum = 2, SPrice = -1, EPrice = -1, DHState = 0, DateType = 1, State = 0, SDate = DateTime.Today, EDate = DateTime.Today, PageIndex = 1, PageSize = 100 });
             Assert.Contains(page["DataSource"], p => (int)p["ChaseId"] == chase && p["GoodsList"].Single()["SKU1"] != null);
@@ -171,7 +170,9 @@ namespace TradeManage.Tests
             string buyCode = (string)Call("GetPurchaseModel", new { ChaseId = chase })["BuyCode"];
             string name = "ServerCookies/" + Guid.NewGuid().ToString("N") + ".csv";
             string info = "{\"\"failureText\"\":\"\"\"\",\"\"detail\"\":[{\"\"time\"\":\"\"2026-12-01\"\",\"\"info\"\":\"\"已签收\"\"}]}";
-            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src", name),
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src", name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path,
                 "订单号,运单号,物流信息\nAli" + buyCode + "," + buyCode + "P,\"" + info + "\"\n");
             Assert.Equal("数据导入并对应成功有【1条】;", (string)Call("ImportAliPost", new { FileName = name }));
             Assert.Equal("[2026-12-01]已签收<br/>", (string)Call("GetchasePostList", new { ChaseId = chase }).Single()["PostInfo"]);
