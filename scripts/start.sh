@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Builds the program, starts PostgreSQL with a fresh database from src/App_Data/schema.sql and
 # the host (nginx + fastcgi-mono-server4) on http://127.0.0.1:${PORT:-8080}/.
-# What it starts is written to .run/*.pid; scripts/test.sh stops it again.
+# What it starts is written to .run/*.pid; scripts/stop.sh stops it again.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 root=$(pwd)
@@ -14,8 +14,7 @@ export MONO_IOMAP=all
 dotnet build src/TradeManage.csproj -nologo -v q
 
 # stop what an earlier start left running
-for f in "$run"/*.pid; do [ -e "$f" ] && kill "$(cat "$f")" 2>/dev/null || true; done
-[ -d "$run/pg" ] && runuser -u postgres -- pg_ctl -D "$run/pg" stop -m fast >/dev/null 2>&1 || true
+bash scripts/stop.sh
 rm -rf "$run"; mkdir -p "$run"; chmod 755 "$run"
 
 # PostgreSQL

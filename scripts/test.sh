@@ -5,12 +5,7 @@ set -uo pipefail
 cd "$(dirname "$0")/.."
 run=$(pwd)/.run
 
-stop() {
-  for f in "$run"/*.pid; do [ -e "$f" ] && kill "$(cat "$f")" 2>/dev/null; done
-  [ -d "$run/pg" ] && runuser -u postgres -- pg_ctl -D "$run/pg" stop -m fast >/dev/null 2>&1
-  return 0
-}
-trap stop EXIT
+trap 'bash scripts/stop.sh' EXIT
 
 bash scripts/start.sh || { tail -50 "$run/fastcgi.log" 2>/dev/null; exit 1; }
 dotnet build tests/TradeManage.Tests.csproj -nologo -v q || exit 1

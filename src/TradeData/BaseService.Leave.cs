@@ -60,13 +60,13 @@ namespace TradeData
         public List<OA_Leave> GetLeaveCount(DateTime? SDate, DateTime? EDate, string LeaveType, int CheckState)
         {
             return DbHelper.Query<OA_Leave>("select InUserId, InName, count(*)::int as Num, sum(Days) as Days from OA_Leave where" + LeaveFilter + " group by InUserId, InName order by InUserId",
-                (object)SDate ?? DBNull.Value, (object)EDate ?? DBNull.Value, LeaveType ?? "", CheckState);
+                SDate, EDate, LeaveType ?? "", CheckState);
         }
 
         public List<OA_Leave> GetLeaveCountInfo(int UserId, DateTime? SDate, DateTime? EDate, string LeaveType, int CheckState)
         {
             return DbHelper.Query<OA_Leave>("select * from OA_Leave where InUserId=@p4 and" + LeaveFilter + " order by SDate",
-                (object)SDate ?? DBNull.Value, (object)EDate ?? DBNull.Value, LeaveType ?? "", CheckState, UserId);
+                SDate, EDate, LeaveType ?? "", CheckState, UserId);
         }
     }
 }

@@ -48,12 +48,8 @@ namespace TradeData
         /// <summary>公司物流服务的邮资模板和它的各段</summary>
         public JC_PostFee GetPostFeeModel(int CompanyId, int PostId)
         {
-            JC_PostFee model = DbHelper.First<JC_PostFee>("select f.* from JC_PostFee f join JC_ExpressPost p on p.ExpressPostID=f.ExpressID where p.CompanyId=@p0 and f.ExpressID=@p1 order by f.Id limit 1", CompanyId, PostId);
-            if (model != null)
-            {
-                model.DetailList = DbHelper.Query<JC_PostFeeDetail>("select * from JC_PostFeeDetail where PostFeeId=@p0 order by SWeight, Id", model.Id);
-            }
-            return model;
+            bool mine = System.Convert.ToInt32(DbHelper.Scalar("select count(*) from JC_ExpressPost where ExpressPostID=@p1 and CompanyId=@p0", CompanyId, PostId)) > 0;
+            return mine ? JC_PostFeeService.GetModel(PostId) : null;
         }
 
         public List<JC_PostFeeDetail> GetPostFeeDetailList(int CompanyId, int PostId, string Country)
@@ -67,7 +63,6 @@ namespace TradeData
             return DbHelper.First<JC_Money>("select *, MoneyRate as MRate from JC_Money where CompanyId=@p0 and MoneyCode=@p1 order by Id limit 1", CompanyId, MoneyCode);
         }
 
-        /// <summary>公司的物流服务发得到这个国家时大于 0：它没有邮资表，或邮资表有这个国家</summary>
         /// <summary>订单选的速卖通线上物流服务(声明发货用它的名称)</summary>
         public string GetOnlineServiceName(int OrderId)
         {
@@ -80,6 +75,7 @@ namespace TradeData
             DbHelper.Execute("insert into JC_Express (Name, EName, Remark) select @p0, @p1, @p2 where not exists (select 1 from JC_Express where EName=@p1)", model.Name, model.EName, model.Remark);
         }
 
+        /// <summary>公司的物流服务发得到这个国家时大于 0：它没有邮资表，或邮资表有这个国家</summary>
         public int IsExpress(int CompanyId, int PostId, string RevCountry, string CountryCode)
         {
             return System.Convert.ToInt32(DbHelper.Scalar(@"select count(*) from JC_ExpressPost x where x.ExpressPostID=@p1 and x.CompanyId=@p0

@@ -10,9 +10,9 @@ namespace TradeData
     public partial class CG_ChaseData
     {
         /// <summary>规格到货 InNum 件：在途减、库存加 StockNum 件(放进仓库 StoreId 的一批)，记日志</summary>
-        static void GoodsArrive(int DetailId, int StoreId, int InNum, int StockNum, decimal? Price, int ChaseId, int UserId)
+        void GoodsArrive(int DetailId, int StoreId, int InNum, int StockNum, decimal? Price, int ChaseId, int UserId)
         {
-            DbHelper.Execute("update HW_GoodsDetail set GoodsInNum=coalesce(GoodsInNum,0)-@p1 where DetailId=@p0", DetailId, InNum);
+            UpdateBuyInGoodsNum(DetailId, -InNum);
             if (StockNum == 0) return;
             new HuoWuData().SaveGoodsInList(new HW_GoodsInList { DetailId = DetailId, StoreId = StoreId, PostionId = 0, ChaseId = ChaseId, GoodsNum = StockNum, GoodsLockNum = 0, Price = Price, InDate = DateTime.Now, InUserId = UserId });
             HuoWuData.AddStock(DetailId, StockNum);
@@ -70,7 +70,7 @@ namespace TradeData
             int num = (model.State == 1 || model.State == 3) ? model.AddNum ?? 0 : 0;
             if (num > 0)
             {
-                DbHelper.Execute("update HW_GoodsDetail set GoodsInNum=coalesce(GoodsInNum,0)+@p1 where DetailId=@p0", model.GoodsDetailId, num);
+                UpdateBuyInGoodsNum(model.GoodsDetailId.Value, num);
                 new CK_HouseData().UpdateGoodsOut(model.StoreId ?? 0, model.GoodsDetailId.Value, 0, num);
                 HuoWuData.SaveHW_Log(new HW_Log { DetailId = model.GoodsDetailId, ChageType = 1, ChangeNum = -num, InName = "" });
             }

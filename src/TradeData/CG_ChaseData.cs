@@ -28,8 +28,7 @@ namespace TradeData
         /// <summary>要采购的货物规格；IsDaysString 是按出库数算的几天用量</summary>
         public List<HW_CGGoods> GetListCGGoodsInfo(string IsDaysString, RefParameterCollection where, int PageIndex, int PageSize, string Sort, out int RowCount)
         {
-            string sql = CGGoods.Replace("{days}", IsDaysString == "" ? "0" : IsDaysString.Replace("GoodsOutNum", "coalesce(b.GoodsOutNum,0)"));
-            return DbHelper.QueryPage<HW_CGGoods>(sql, where, Sort, PageIndex, PageSize, out RowCount);
+            return GetListCGGoodsInfoForTM(IsDaysString, "", where, PageIndex, PageSize, Sort, out RowCount);
         }
 
         /// <summary>同上，BuyName 不空时只要分给这个采购员的货物</summary>
@@ -94,7 +93,7 @@ namespace TradeData
         /// <summary>在途数加 Num，并记下最近的采购价</summary>
         public void UpdateBuyInGoodsNumForTM(int DetailId, int Num, decimal? BuyMoney)
         {
-            DbHelper.Execute("update HW_GoodsDetail set GoodsInNum=coalesce(GoodsInNum,0)+@p1, Price=coalesce(@p2, Price) where DetailId=@p0", DetailId, Num, (object)BuyMoney ?? DBNull.Value);
+            DbHelper.Execute("update HW_GoodsDetail set GoodsInNum=coalesce(GoodsInNum,0)+@p1, Price=coalesce(@p2, Price) where DetailId=@p0", DetailId, Num, BuyMoney);
         }
 
         public int SavePurchasePost(CG_PurchasePost model)
@@ -168,7 +167,7 @@ namespace TradeData
         public List<CG_ChaseInStore> GetChaseIds(int CompanyId, DateTime? SDate, DateTime? EDate)
         {
             return DbHelper.Query<CG_ChaseInStore>(@"select distinct s.ChaseId from CG_ChaseInStore s join CG_Purchase p on p.ChaseId=s.ChaseId where p.CompanyId=@p0
-                and (@p1::timestamp is null or s.InDate>=@p1) and (@p2::timestamp is null or s.InDate<@p2)", CompanyId, (object)SDate ?? DBNull.Value, (object)EDate?.AddDays(1) ?? DBNull.Value);
+                and (@p1::timestamp is null or s.InDate>=@p1) and (@p2::timestamp is null or s.InDate<@p2)", CompanyId, SDate, EDate?.AddDays(1));
         }
 
         public List<HW_RKErrorGoods> GetListCGError(RefParameterCollection where, int PageIndex, int PageSize, string Sort, out int RowCount)

@@ -63,9 +63,7 @@ namespace TradeData
 
         public List<CK_StorePostion> GetStorePostionList(RefParameterCollection where, int PageIndex, int PageSize, string Sort, ref int RowCount)
         {
-            List<CK_StorePostion> list = DbHelper.QueryPage<CK_StorePostion>("select * from CK_StorePostion where {where}", where, Sort, PageIndex, PageSize, out int total);
-            RowCount = total;
-            return list;
+            return DbHelper.QueryPage<CK_StorePostion>("select * from CK_StorePostion where {where}", where, Sort, PageIndex, PageSize, out RowCount);
         }
 
         /// <summary>仓库(0 时任一仓库)里这个编码的库位 id，没有时为 0</summary>
@@ -98,6 +96,12 @@ namespace TradeData
                 return DbHelper.Execute("update CK_StorePostion set PostionCode=@p2 || substring(PostionCode from length(@p1) + 1) where StoreId=@p0 and PostionCode like @p1 || '%'", StoreId, OldCode, NewCode);
             }
             return DbHelper.Execute("update CK_StorePostion set PostionCode=@p2 where StoreId=@p0 and PostionCode=@p1", StoreId, OldCode, NewCode);
+        }
+
+        /// <summary>公司这个编码的库位，没有时为 null</summary>
+        internal static CK_StorePostion PostionByCode(int CompanyId, string PostionCode)
+        {
+            return DbHelper.First<CK_StorePostion>("select * from CK_StorePostion where CompanyId=@p0 and PostionCode=@p1 order by PostionId limit 1", CompanyId, PostionCode);
         }
 
         /// <summary>扫描的编码是库位还是公司货物的 SKU</summary>
@@ -163,7 +167,7 @@ namespace TradeData
         /// <summary>SKU 的库存都放到编码为 PostionCode 的库位：0 库位不存在，1 没有这个 SKU，2 改好了</summary>
         public int UpdateSKUPostion(int CompanyId, string SKU, string PostionCode)
         {
-            CK_StorePostion pos = DbHelper.First<CK_StorePostion>("select * from CK_StorePostion where CompanyId=@p0 and PostionCode=@p1 order by PostionId limit 1", CompanyId, PostionCode);
+            CK_StorePostion pos = CK_HouseData.PostionByCode(CompanyId, PostionCode);
             if (pos == null) return 0;
             CK_ScanCode code = new CK_HouseData().GetStorePostionId(CompanyId, SKU);
             if (code == null || code.SType != 2) return 1;

@@ -15,11 +15,11 @@ namespace TradeData
         const string DayKey = "to_char(a.OrderDate,'YYYY-MM-DD') as OrderDate", Day = ", " + DayKey, DayRange = "a.OrderDate>=@p2 and a.OrderDate<@p3",
             Month = ", extract(month from a.OrderDate)::int as MonthId", ThisYear = "extract(year from a.OrderDate)=extract(year from now()) and extract(month from a.OrderDate)::int";
 
-        static List<T> Count<T>(int PlatType, string Ids, int CompanyId, string key, string when, bool group, params object[] range) where T : new()
+        static List<T> Count<T>(int PlatType, string Ids, int CompanyId, string key, string when, params object[] range) where T : new()
         {
             List<object> args = new List<object> { CompanyId, Ids ?? "" };
             args.AddRange(range);
-            return DbHelper.Query<T>(string.Format(CountSql, PlatType == 1 ? "a.ShopId" : "a.PlatId", key, when, group ? ", 2" : ""), args.ToArray());
+            return DbHelper.Query<T>(string.Format(CountSql, PlatType == 1 ? "a.ShopId" : "a.PlatId", key, when, key == "" ? "" : ", 2"), args.ToArray());
         }
 
         /// <summary>首页：SDate 到 EDate 前每天的订单数</summary>
@@ -31,7 +31,7 @@ namespace TradeData
         /// <summary>SDate 到 EDate 前每天的订单数和美元金额</summary>
         public List<DT_CountListFromDay> GetCountListFromDay(int PlatType, string Ids, DateTime? SDate, DateTime EDate, int CompanyId)
         {
-            return Count<DT_CountListFromDay>(PlatType, Ids, CompanyId, Day, DayRange, true, SDate, EDate);
+            return Count<DT_CountListFromDay>(PlatType, Ids, CompanyId, Day, DayRange, SDate, EDate);
         }
 
         public List<DT_CountListFromDay> GetCountPriceFromDay(int PlatType, string Ids, DateTime? SDate, DateTime EDate, int CompanyId)
@@ -42,7 +42,7 @@ namespace TradeData
         /// <summary>今年的几个月(Months 逗号列表)各月的订单数和美元金额</summary>
         public List<DT_CountListFromMonth> GetCountListFromMonth(int PlatType, string Ids, string Months, int CompanyId)
         {
-            return Count<DT_CountListFromMonth>(PlatType, Ids, CompanyId, Month, ThisYear + "=any(string_to_array(@p2, ',')::int[])", true, Months ?? "");
+            return Count<DT_CountListFromMonth>(PlatType, Ids, CompanyId, Month, ThisYear + "=any(string_to_array(@p2, ',')::int[])", Months ?? "");
         }
 
         public List<DT_CountListFromMonth> GetCountPriceFromMonth(int PlatType, string Ids, string Months, int CompanyId)
@@ -53,7 +53,7 @@ namespace TradeData
         /// <summary>今年 SMonth 到 EMonth 月(一季)的订单数和美元金额</summary>
         public List<DT_CountListFromMonth> GetCountListFromQuarter(int PlatType, string Ids, int SMonth, int EMonth, int CompanyId)
         {
-            return Count<DT_CountListFromMonth>(PlatType, Ids, CompanyId, "", ThisYear + " between @p2 and @p3", false, SMonth, EMonth);
+            return Count<DT_CountListFromMonth>(PlatType, Ids, CompanyId, "", ThisYear + " between @p2 and @p3", SMonth, EMonth);
         }
 
         public List<DT_CountListFromMonth> GetCountPriceFromQuarter(int PlatType, string Ids, int SMonth, int EMonth, int CompanyId)

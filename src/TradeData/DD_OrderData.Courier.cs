@@ -101,8 +101,8 @@ namespace TradeData
         const string PostOrders = @"select a.OrderId, a.PlatOrderCode, a.OrderCode, a.PostDate, a.TotalPrice as Price, b.TrackCode, b.TotalWeight, b.TotalWeight as Weight, b.RevName, b.RevPhone,
             b.RevCountry, b.CountryName, b.RevProvince, b.RevCity, b.RevAddr, b.RevPostCode, '' as RevCompany, p.Name as postname, m.CompanyName, s.SendName, s.Phone, s.EnglishAddress,
             '' as GoodsType, '' as bz, a.PlatOrderCode as ckh, '' as bgh, (select string_agg(g.GoodsName, ',' order by g.Id) from DT_OrderGoods g where g.OrderId=a.OrderId) as GoodsName,
-            (select coalesce(sum(g.GoodsNum),0)::int from DT_OrderGoods g where g.OrderId=a.OrderId) as GoodsNum, (select coalesce(sum(g.GoodsNum),0)::int from DT_OrderGoods g where g.OrderId=a.OrderId) as sl
-            from DT_OrderInfo a join DT_OrderXXInfo b on b.OrderId=a.OrderId join JC_ExpressPost p on p.ExpressPostID=b.Post left join JC_Company m on m.CompanyID=a.CompanyId
+            q.GoodsNum, q.GoodsNum as sl
+            from DT_OrderInfo a join DT_OrderXXInfo b on b.OrderId=a.OrderId cross join lateral (select coalesce(sum(g.GoodsNum),0)::int as GoodsNum from DT_OrderGoods g where g.OrderId=a.OrderId) q join JC_ExpressPost p on p.ExpressPostID=b.Post left join JC_Company m on m.CompanyID=a.CompanyId
             left join JC_PostAddress s on s.Id=coalesce(b.AddrId, p.AddrId) where a.CompanyId=@p0 and b.Post=@p1 and a.PostDate>=@p2 and a.PostDate<=@p3 and a.State>0 and a.PostState=1 order by a.OrderId";
 
         /// <summary>同上，再是这些订单的货物(跟踪号、名称、件数、重量、单价、原产地)</summary>

@@ -36,11 +36,7 @@ namespace TradeData
         /// <summary>锁定订单的库存：记下取的各批并锁定它们；货物的 LockNum(本次锁定的数)加到货物和规格上；订单记为 State(2 全部锁定，1 部分)和平均成本价、运费</summary>
         public void UpdateOrderGoodsLockNew(int OrderId, int State, decimal MatePrice, decimal MatePostPrice, List<DT_OrderGoods> GoodsList, List<DT_OrderGoodsOutList> OutList)
         {
-            foreach (DT_OrderGoodsOutList item in OutList)
-            {
-                DbHelper.Save(item, "DT_OrderGoodsOutList", "Id");
-                DbHelper.Execute("update HW_GoodsInList set GoodsLockNum=coalesce(GoodsLockNum,0)+@p1 where InId=@p0", item.InId, item.LockNum);
-            }
+            LockLots(OutList);
             foreach (DT_OrderGoods item in GoodsList)
             {
                 DbHelper.Execute(@"update DT_OrderGoods set LockNum=coalesce(LockNum,0)+@p1 where Id=@p0;

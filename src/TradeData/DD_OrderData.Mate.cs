@@ -30,7 +30,7 @@ namespace TradeData
 
         public List<DT_OrderGoods> GetLockOrderGoods(int CompanyId, int IsError)
         {
-            return DbHelper.Query<DT_OrderGoods>("select g.Id, g.OrderId, g.DetailId, g.GoodsNum, g.LockNum, g.OutNum from DT_OrderGoods g join DT_OrderInfo o on o.OrderId=g.OrderId where o.OrderId in (select a.OrderId" + LockOrders + ") order by g.Id", CompanyId, IsError);
+            return DbHelper.Query<DT_OrderGoods>("select g.Id, g.OrderId, g.DetailId, g.GoodsNum, g.LockNum, g.OutNum from DT_OrderGoods g where g.OrderId in (select a.OrderId" + LockOrders + ") order by g.Id", CompanyId, IsError);
         }
 
         /// <summary>规格还没锁定完的各批库存(GoodsNum 是未锁定的数)，按仓库、先入的在前</summary>
@@ -44,17 +44,23 @@ namespace TradeData
         /// <summary>锁定订单的库存：记下取的各批并锁定它们，货物和它们的规格记为锁定，订单记为已锁定(2)和它的平均成本价、运费</summary>
         public void UpdateOrderGoodsLock(int OrderId, decimal MatePrice, decimal MatePostPrice, List<DT_OrderGoods> GoodsList, List<DT_OrderGoodsOutList> OutList)
         {
-            foreach (DT_OrderGoodsOutList item in OutList)
-            {
-                DbHelper.Save(item, "DT_OrderGoodsOutList", "Id");
-                DbHelper.Execute("update HW_GoodsInList set GoodsLockNum=coalesce(GoodsLockNum,0)+@p1 where InId=@p0", item.InId, item.LockNum);
-            }
+            LockLots(OutList);
             foreach (DT_OrderGoods item in GoodsList)
             {
                 DbHelper.Execute(@"update HW_GoodsDetail d set GoodsLockNum=coalesce(d.GoodsLockNum,0)+g.GoodsNum-coalesce(g.LockNum,0) from DT_OrderGoods g where g.Id=@p0 and d.DetailId=g.DetailId;
                     update DT_OrderGoods set LockNum=GoodsNum where Id=@p0", item.Id);
             }
             DbHelper.Execute("update DT_OrderInfo set MateState=2, MatePrice=@p1, MatePostPrice=@p2 where OrderId=@p0", OrderId, MatePrice, MatePostPrice);
+        }
+
+        /// <summary>记下订单取的各批，并把取的数加到批的锁定上</summary>
+        static void LockLots(List<DT_OrderGoodsOutList> OutList)
+        {
+            foreach (DT_OrderGoodsOutList item in OutList)
+            {
+                DbHelper.Save(item, "DT_OrderGoodsOutList", "Id");
+                DbHelper.Execute("update HW_GoodsInList set GoodsLockNum=coalesce(GoodsLockNum,0)+@p1 where InId=@p0", item.InId, item.LockNum);
+            }
         }
     }
 }

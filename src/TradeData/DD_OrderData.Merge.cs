@@ -86,14 +86,16 @@ namespace TradeData
         /// <summary>取消合并：并进去的订单恢复正常，合并订单和它的货物、收件人删掉</summary>
         public void CancelHBOrder(int HbOrderId)
         {
-            if (Convert.ToInt32(DbHelper.Scalar("select count(*) from DT_OrderInfo where OrderId=@p0 and IsJoin=1 and JoinOrderCode is null", HbOrderId)) > 0)
+            bool merged = Convert.ToInt32(DbHelper.Scalar("select count(*) from DT_OrderInfo where OrderId=@p0 and IsJoin=1 and JoinOrderCode is null", HbOrderId)) > 0;
+            if (merged)
             {
                 UpdateOrderNoBuy(HbOrderId);
             }
-            DbHelper.Execute(@"update DT_OrderInfo set State=1, JoinOrderId=null where JoinOrderId=@p0;
-                delete from DT_OrderGoods g using DT_OrderInfo a where a.OrderId=@p0 and a.IsJoin=1 and a.JoinOrderCode is null and g.OrderId=a.OrderId;
-                delete from DT_OrderXXInfo x using DT_OrderInfo a where a.OrderId=@p0 and a.IsJoin=1 and a.JoinOrderCode is null and x.OrderId=a.OrderId;
-                delete from DT_OrderInfo where OrderId=@p0 and IsJoin=1 and JoinOrderCode is null", HbOrderId);
+            DbHelper.Execute("update DT_OrderInfo set State=1, JoinOrderId=null where JoinOrderId=@p0", HbOrderId);
+            if (merged)
+            {
+                DbHelper.Execute("delete from DT_OrderGoods where OrderId=@p0; delete from DT_OrderXXInfo where OrderId=@p0; delete from DT_OrderInfo where OrderId=@p0", HbOrderId);
+            }
         }
 
         /// <summary>订单合并到 JoinOrderCode 下；SubState 1 是主订单</summary>

@@ -135,10 +135,10 @@ namespace TradeData
             }
             foreach (DT_OrderGoods item in GoodsList)
             {
-                DbHelper.Execute(@"update HW_GoodsDetail d set GoodsNum=coalesce(d.GoodsNum,0)-@p1, GoodsPlanNum=coalesce(d.GoodsPlanNum,0)-case when coalesce(g.OutNum,0)=0 then g.GoodsNum else 0 end
+                DbHelper.Execute(@"update HW_GoodsDetail d set GoodsPlanNum=coalesce(d.GoodsPlanNum,0)-case when coalesce(g.OutNum,0)=0 then g.GoodsNum else 0 end
                     from DT_OrderGoods g where g.Id=@p0 and d.DetailId=g.DetailId;
-                    update HW_GoodsInfo i set GoodsNum=(select sum(coalesce(GoodsNum,0)) from HW_GoodsDetail where GoodsId=i.GoodsId) where GoodsId=(select d.GoodsId from HW_GoodsDetail d join DT_OrderGoods g on g.DetailId=d.DetailId where g.Id=@p0);
                     update DT_OrderGoods set OutNum=coalesce(OutNum,0)+@p1, LockNum=coalesce(OutNum,0)+@p1 where Id=@p0", item.Id, item.OutNum ?? 0);
+                HuoWuData.AddStock(item.DetailId.Value, -(item.OutNum ?? 0));
             }
             DbHelper.Execute("update DT_OrderInfo set MatePrice=@p1, MatePostPrice=@p2 where OrderId=@p0", OrderId, GoodsPrice, PostPrice);
         }

@@ -12,6 +12,7 @@ namespace TradeData
         public void ExcelSaveGoods(HW_GoodsExcelModel model)
         {
             int sortId = 0;
+            string sortName = "";
             string[] names = { model.SortName1, model.SortName2, model.SortName3 };
             string[] codes = { model.EnglishCode1, model.EnglishCode2, model.EnglishCode3 };
             for (int i = 0; i < 3 && !string.IsNullOrEmpty(names[i]); i++)
@@ -22,11 +23,12 @@ namespace TradeData
                 {
                     sortId = SaveGoodsSort(new HW_GoodsSortModel { CompanyId = model.CompanyId, ParentId = parentId, SortName = names[i], SortCode = codes[i], EnglishCode = (codes[i] ?? "").ToUpper(), Layer = i + 1, SortNo = "001" });
                 }
+                sortName = names[i];
             }
             int goodsId = Convert.ToInt32(DbHelper.Scalar("select GoodsId from HW_GoodsInfo where CompanyId=@p0 and GoodsCode=@p1 and State=1 order by GoodsId limit 1", model.CompanyId, model.GoodsCode) ?? 0);
             if (goodsId == 0)
             {
-                goodsId = SaveGoodsInfo(new HW_Goods { CompanyId = model.CompanyId, SortId = sortId, SortName = GetGoodsSortName(sortId), GoodsCode = model.GoodsCode, GoodsName = model.GoodsName, InPrice = model.Price, NowPrice = model.Price,
+                goodsId = SaveGoodsInfo(new HW_Goods { CompanyId = model.CompanyId, SortId = sortId, SortName = sortName, GoodsCode = model.GoodsCode, GoodsName = model.GoodsName, InPrice = model.Price, NowPrice = model.Price,
                     PostPrice = model.PostPrice, Weight = model.Weight, Solid = 1, GoodsNum = 0, State = 1, InDate = DateTime.Now });
             }
             int detailId = Convert.ToInt32(DbHelper.Scalar("select DetailId from HW_GoodsDetail where GoodsId=@p0 and SKU1=@p1 order by DetailId limit 1", goodsId, model.SKU1) ?? 0);
@@ -37,7 +39,7 @@ namespace TradeData
             }
             if (model.GoodsNum > 0)
             {
-                HW_GoodsInList pos = DbHelper.First<HW_GoodsInList>("select StoreId, PostionId from CK_StorePostion where CompanyId=@p0 and PostionCode=@p1 order by PostionId limit 1", model.CompanyId, model.Postion ?? "");
+                CK_StorePostion pos = CK_HouseData.PostionByCode(model.CompanyId, model.Postion ?? "");
                 SaveGoodsInInnerIn(new HW_GoodsInRK { DetailId = detailId, StoreId = pos?.StoreId, PostionId = pos?.PostionId, InNum = model.GoodsNum, Price = model.Price, InUserId = model.InUserId });
             }
         }

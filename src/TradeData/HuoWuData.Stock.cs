@@ -170,7 +170,7 @@ namespace TradeData
             {
                 return DbHelper.Query<HW_GoodsPrintModel>(@"select d.DetailId, g.GoodsCode, g.GoodsName, d.SKU1, d.TypeDesc, p.PostionCode, l.GoodsNum as Num from HW_GoodsInList l
                     join HW_GoodsDetail d on d.DetailId=l.DetailId join HW_GoodsInfo g on g.GoodsId=d.GoodsId left join CK_StorePostion p on p.PostionId=l.PostionId
-                    where g.CompanyId=@p0 and (@p1::timestamp is null or l.InDate>=@p1) and (@p2::timestamp is null or l.InDate<@p2) order by l.InId", CompanyId, (object)SDate ?? DBNull.Value, (object)EDate ?? DBNull.Value);
+                    where g.CompanyId=@p0 and (@p1::timestamp is null or l.InDate>=@p1) and (@p2::timestamp is null or l.InDate<@p2) order by l.InId", CompanyId, SDate, EDate);
             }
             return DbHelper.Query<HW_GoodsPrintModel>(@"select d.DetailId, g.GoodsCode, g.GoodsName, d.SKU1, d.TypeDesc, d.GoodsNum as Num,
                 (select p.PostionCode from HW_GoodsInList l join CK_StorePostion p on p.PostionId=l.PostionId where l.DetailId=d.DetailId order by l.InId limit 1) as PostionCode

@@ -223,7 +223,8 @@ namespace TradeData
         public List<JC_Property> GetPropertyList(int CompanyId)
         {
             List<JC_Property> list = DbHelper.Query<JC_Property>("select * from JC_Property where CompanyId=@p0 order by Id", CompanyId);
-            foreach (JC_Property model in list) model.DetailList = GetPropertyDetailList(model.Id.Value);
+            List<JC_PropertyDetail> details = DbHelper.Query<JC_PropertyDetail>("select * from JC_PropertyDetail where PropertyId in (select Id from JC_Property where CompanyId=@p0) order by Id", CompanyId);
+            foreach (JC_Property model in list) model.DetailList = details.FindAll(d => d.PropertyId == model.Id);
             return list;
         }
 
@@ -260,10 +261,5 @@ namespace TradeData
         {
             DbHelper.Execute("delete from JC_PropertyDetail where Id=@p0", Id);
         }
-    }
-
-    /// <summary>采购(见采购的议题)</summary>
-    public partial class CG_ChaseData
-    {
     }
 }

@@ -144,7 +144,7 @@ namespace TradeData
             JC_PostFee model = DbHelper.First<JC_PostFee>("select * from JC_PostFee where ExpressID=@p0 order by Id limit 1", ExpressID);
             if (model != null)
             {
-                model.DetailList = DbHelper.Query<JC_PostFeeDetail>("select * from JC_PostFeeDetail where PostFeeId=@p0 order by SWeight", model.Id);
+                model.DetailList = DbHelper.Query<JC_PostFeeDetail>("select * from JC_PostFeeDetail where PostFeeId=@p0 order by SWeight, Id", model.Id);
             }
             return model;
         }

@@ -123,13 +123,20 @@ namespace NetLibrary
 
         static string Save(HSSFWorkbook book)
         {
-            string url = "ExcelFiles/" + Guid.NewGuid().ToString("N") + ".xls";
-            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, url);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            string url = NewFile(".xls", out string path);
             using (FileStream fs = File.Create(path))
             {
                 book.Write(fs);
             }
+            return url;
+        }
+
+        /// <summary>A new file name with the extension under ExcelFiles/ (the folder made when missing); returns its path from the web root, path is the full one.</summary>
+        internal static string NewFile(string extension, out string path)
+        {
+            string url = "ExcelFiles/" + Guid.NewGuid().ToString("N") + extension;
+            path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, url);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             return url;
         }
     }

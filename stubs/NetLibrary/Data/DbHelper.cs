@@ -116,9 +116,10 @@ namespace NetLibrary.Data
             PropertyInfo keyProp = map[key];
             int id = Convert.ToInt32(keyProp.GetValue(entity) ?? 0);
             // what is empty is left out: a new row takes the table's defaults, a row changed keeps what it had
-            List<PropertyInfo> list = map.Values.Where(p => columns.Contains(p.Name.ToLower()) && !p.Name.Equals(key, StringComparison.OrdinalIgnoreCase)
-                && p.GetValue(entity) != null).ToList();
-            object[] args = list.Select(p => p.GetValue(entity)).Concat(new object[] { id }).ToArray();
+            var values = map.Values.Where(p => columns.Contains(p.Name.ToLower()) && !p.Name.Equals(key, StringComparison.OrdinalIgnoreCase))
+                .Select(p => new { p, value = p.GetValue(entity) }).Where(v => v.value != null).ToList();
+            List<PropertyInfo> list = values.Select(v => v.p).ToList();
+            object[] args = values.Select(v => v.value).Concat(new object[] { id }).ToArray();
             string sql;
             if (id != 0 && list.Count == 0)
             {

@@ -1,6 +1,5 @@
 // For the courier stand-ins (OneWorld, AliExpress online logistics): a parcel label written as a
 // small PDF file under the web root instead of the one the courier's server would send.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -18,9 +17,7 @@ namespace NetLibrary.Express
                 + "3 0 obj<</Type/Page/Parent 2 0 R/MediaBox[0 0 288 432]/Contents 4 0 R/Resources<</Font<</F1 5 0 R>>>>>>endobj\n"
                 + "4 0 obj<</Length " + text.Length + ">>stream\n" + text + "\nendstream endobj\n5 0 obj<</Type/Font/Subtype/Type1/BaseFont/Helvetica>>endobj\n"
                 + "trailer<</Root 1 0 R>>\n%%EOF\n";
-            string url = "ExcelFiles/" + Guid.NewGuid().ToString("N") + ".pdf";
-            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, url);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            string url = MicrosoftExcel.NewFile(".pdf", out string path);
             File.WriteAllText(path, pdf, Encoding.ASCII);
             return url;
         }

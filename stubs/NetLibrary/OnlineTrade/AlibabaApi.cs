@@ -32,14 +32,14 @@ namespace NetLibrary.OnlineTrade
         /// <summary>Answers a buyer's message on an order; rtnErr tells why it could not.</summary>
         public void BackLeaveWord(string OrderCode, string CustomId, string Content, string MsgType, ref string rtnErr)
         {
-            if (string.IsNullOrEmpty(AccessToken)) rtnErr = "the shop has no access token";
-            else if (string.IsNullOrEmpty(Content)) rtnErr = "empty message";
+            if (NoToken(ref rtnErr)) return;
+            if (string.IsNullOrEmpty(Content)) rtnErr = "empty message";
         }
 
         /// <summary>Reads the messages of an order; none can be fetched here.</summary>
         public string GetMsgData(string OrderCode, ref string rtnErr)
         {
-            if (string.IsNullOrEmpty(AccessToken)) rtnErr = "the shop has no access token";
+            NoToken(ref rtnErr);
             return "[]";
         }
     
@@ -75,17 +75,13 @@ namespace NetLibrary.OnlineTrade
         /// <summary>Marks a buyer's message read; rtnErr tells why it could not.</summary>
         public void UpdateWordState(string typeId, ref string rtnErr)
         {
-            if (string.IsNullOrEmpty(AccessToken)) rtnErr = "the shop has no access token";
+            NoToken(ref rtnErr);
         }
 
         /// <summary>The online logistics services an order can take.</summary>
         public List<logisticsService> getOnlineLogistics(string OrderCode, ref string rtnErr)
         {
-            if (string.IsNullOrEmpty(AccessToken))
-            {
-                rtnErr = "the shop has no access token";
-                return null;
-            }
+            if (NoToken(ref rtnErr)) return null;
             return new List<logisticsService>
             {
                 new logisticsService { logisticsServiceId = "CAINIAO_STANDARD", logisticsServiceName = "AliExpress Standard Shipping" },
@@ -97,8 +93,8 @@ namespace NetLibrary.OnlineTrade
         public warehouseService createWarehouseOrder(string tradeOrderId, string tradeOrderFrom, string warehouseCarrierService, string domesticLogisticsCompanyId,
             string domesticLogisticsCompany, string domesticTrackingNo, string declareProductDTOs, string addressDTOs, ref string rtnErr)
         {
-            if (string.IsNullOrEmpty(AccessToken)) rtnErr = "the shop has no access token";
-            else if (string.IsNullOrEmpty(tradeOrderId) || string.IsNullOrEmpty(warehouseCarrierService)) rtnErr = "missing order or logistics service";
+            if (NoToken(ref rtnErr)) return null;
+            if (string.IsNullOrEmpty(tradeOrderId) || string.IsNullOrEmpty(warehouseCarrierService)) rtnErr = "missing order or logistics service";
             else return new warehouseService { errorCode = "1" };
             return null;
         }
@@ -106,11 +102,7 @@ namespace NetLibrary.OnlineTrade
         /// <summary>The international tracking number of an order's online logistics ("LP" + order number).</summary>
         public List<logisticsOrder> getOnlineLogisticsInfo(string OrderCode, ref string rtnErr)
         {
-            if (string.IsNullOrEmpty(AccessToken))
-            {
-                rtnErr = "the shop has no access token";
-                return null;
-            }
+            if (NoToken(ref rtnErr)) return null;
             return new List<logisticsOrder> { new logisticsOrder { internationallogisticsId = "LP" + OrderCode } };
         }
 
@@ -118,8 +110,8 @@ namespace NetLibrary.OnlineTrade
         public string GetPrintInfo(string logisticsList, ref string rtnErr)
         {
             List<string> codes = new JavaScriptSerializer().Deserialize<List<Logistics>>(logisticsList).Select(l => l.internationalLogisticsId).Where(c => !string.IsNullOrEmpty(c)).ToList();
-            if (string.IsNullOrEmpty(AccessToken)) rtnErr = "the shop has no access token";
-            else if (codes.Count == 0) rtnErr = "no tracking numbers";
+            if (NoToken(ref rtnErr)) return "";
+            if (codes.Count == 0) rtnErr = "no tracking numbers";
             else return Express.Label.Write("AliExpress", codes);
             return "";
         }

@@ -29,8 +29,16 @@ namespace NetLibrary.OnlineTrade
         /// <summary>The shop's orders of the period; rtnErr tells why there are none.</summary>
         public List<OnlineOrder> GetOrderList(DateTime? StartDate, DateTime? StopDate, ref string rtnErr)
         {
-            if (string.IsNullOrEmpty(AccessToken)) rtnErr = "the shop has no access token";
+            NoToken(ref rtnErr);
             return new List<OnlineOrder>();
+        }
+
+        /// <summary>Whether the shop has no access token, which rtnErr then tells.</summary>
+        protected bool NoToken(ref string rtnErr)
+        {
+            if (!string.IsNullOrEmpty(AccessToken)) return false;
+            rtnErr = "the shop has no access token";
+            return true;
         }
 
         /// <summary>Whether the marketplace would take an order as sent: the shop needs a token, the order a number and a tracking number.</summary>

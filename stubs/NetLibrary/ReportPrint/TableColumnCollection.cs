@@ -9,7 +9,6 @@ namespace NetLibrary.ReportPrint
     {
         public string ColumnName { get; set; }
         public string Title { get; set; }
-        public DbType Type { get; set; }
         public string Format { get; set; }
     }
 
@@ -27,7 +26,7 @@ namespace NetLibrary.ReportPrint
 
         public void Add(string ColumnName, string Title, DbType Type, string Format)
         {
-            Add(new TableColumn { ColumnName = ColumnName, Title = Title, Type = Type, Format = Format });
+            Add(new TableColumn { ColumnName = ColumnName, Title = Title, Format = Format });
         }
     }
 }
