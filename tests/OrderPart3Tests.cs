@@ -70,6 +70,9 @@ namespace TradeManage.Tests
             Assert.Equal(3.5m, (decimal)Client.Sql("select GoodsPrice from DT_OrderGoods where Id=@p0", line));
             Call("DeleteOrderGoodsSKU", new { OrderId = o, Id = line, GoodsSKU = "", GoodsName = "" });
             Assert.Equal(new[] { 0, 0, 0 }, new[] { Sku("GoodsPlanNum", h.detail), Col("MateState", o), Int("select count(*) from DT_OrderGoods where OrderId=@p0", o) });
+            // Id 0 adds the line, with its price
+            Call("UpdateOrderGoodsSKU", new { OrderId = o, Id = 0, GoodsPrice = 2, GoodsNum = 1, DetailId = h.detail, GoodsSKU = h.code + "-S", GoodsName = "新" });
+            Assert.Equal(2m, (decimal)Client.Sql("select GoodsPrice from DT_OrderGoods where OrderId=@p0", o));
         }
 
         [Fact]

@@ -46,7 +46,8 @@ namespace TradeData
         public void UpdateOrderGoodsSKU(int Id, int OrderId, decimal? GoodsPrice, int GoodsNum, int DetailId, string GoodsSKU, string GoodsName)
         {
             UpdateOrderInfo(new DT_OrderModel { OrderId = OrderId }, new List<DT_OrderMateGoods> { new DT_OrderMateGoods { Id = Id, GoodsNum = GoodsNum, DetailId = DetailId, GoodsSKU = GoodsSKU, GoodsName = GoodsName } }, null);
-            DbHelper.Execute("update DT_OrderGoods set GoodsPrice=@p1 where Id=@p0", Id, GoodsPrice);
+            // 新加的一行是订单最后的一行
+            DbHelper.Execute("update DT_OrderGoods set GoodsPrice=@p1 where Id=coalesce((select Id from DT_OrderGoods where Id=@p0 and OrderId=@p2), (select max(Id) from DT_OrderGoods where OrderId=@p2))", Id, GoodsPrice, OrderId);
         }
 
         /// <summary>删订单的一行货物，同 UpdateOrderInfo</summary>
